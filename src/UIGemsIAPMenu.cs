@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class UIGemsIAPMenu : MonoBehaviour {
+
+
+    public void CloseMenu()
+    {
+    }
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Tags;
+
+/// <summary>
+/// Screenshot overlay that renders through the camera passed in.
+/// </summary>
+public class UIScreenshot : MonoBehaviour {
+    public Canvas canvas;
+    public Text scoreText;
+
+    public void Inititalize(Camera renderCam)
+    {
+        canvas.worldCamera = renderCam;
+    }    
+}
