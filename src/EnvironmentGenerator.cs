@@ -517,7 +517,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 					}
 				}
 				// The flag passed here is what makes this block carry the letter trigger.
-				envBlockScr.Initialize (isTriggerColorChange);
+				envBlockScr.Initialize (isTriggerColorChange, false);
 				_envBlockQ.Enqueue (obj);
 				_prevQObj = obj;
 
@@ -1044,7 +1044,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 	{
 		// While the ordered walk is still running, the exclusions are not applied.
 		if (bcolIndex >= BlockColorsList.Count) {
-			return BlockColorsList.GetRandomListValueExlcuding<BlockColor> (exclusions);
+			return VELTEREL_Utilities.GetRandomListValueExlcuding<BlockColor> (BlockColorsList, exclusions);
 		} else {
 			BlockColor bcolor = BlockColorsList [bcolIndex];
 			bcolIndex += 1;

@@ -135,7 +135,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     // File.Create truncates any existing file, so an exception while serializing can leave a
     // partial file behind; Load then deletes it and writes a new one.
     using (StreamWriter sw = new StreamWriter (File.Create (Application.persistentDataPath + SaveFileName))) {
-      using (BsonWriter writer = new BsonWriter (sw.BaseStream)) {
+      using (BsonWriter writer = new BsonWriter (sw.BaseStream) { CloseOutput = false }) {
         JsonSerializer serializer = new JsonSerializer ();
         serializer.Serialize (writer, data);
       }
@@ -154,7 +154,7 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
       // BsonReader.
       using (StreamWriter sw = new StreamWriter (File.Open (Application.persistentDataPath + SaveFileName, FileMode.Open))) {
         try {
-          using (BsonReader reader = new BsonReader (sw.BaseStream)) {
+          using (BsonReader reader = new BsonReader (sw.BaseStream) { CloseInput = false }) {
             JsonSerializer serializer = new JsonSerializer ();
             SaveData sdata = serializer.Deserialize<SaveData> (reader);
             LoadSaveData (sdata);

@@ -1,18 +1,15 @@
 using UnityEngine.Events;
 using System.Linq.Expressions;
-using Tags;
+using static Tags;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using GameAnalyticsSDK;
 using MoreMountains.NiceVibrations;
 using RalraTo;
-using VELTEREL_CustomPayload;
-using VELTEREL_Utils.VELTEREL_Vectrosity;
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
-using TMPro;
 
 public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
 {

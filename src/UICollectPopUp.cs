@@ -3,12 +3,8 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms.GameCenter;
 #endif
 #if UNITY_ANDROID
-using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 #endif
-using VoxelBusters.Utility;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.Utility.Unity;
 using UnityEngine.UI;
 
 public class UICollectPopUp : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MovementEffects;
 
 public class UIInfoNotification : MonoBehaviour {
     public Text infoText;

@@ -1,4 +1,3 @@
-using MovementEffects;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using MovementEffects;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

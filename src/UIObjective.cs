@@ -35,7 +35,7 @@ public class UIObjective : MonoBehaviour {
             RewardButton.interactable = true;
         } else {
             RewardButton.interactable = false;
-            if(currTarget.status == VELTEREL_DR_ObjectiveStatus.Active) {
+            if(currTarget.status == VELTEREL_DR_ObjectiveStatus.InProgress) {
                 ClaimedImage.enabled = false;
             } else if(currTarget.status == VELTEREL_DR_ObjectiveStatus.Claimed) {
                 ClaimedImage.enabled = true;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Tags;
+using static Tags;
 
 /// <summary>
 /// Pop-up that shows progress on the current pickup word and, once the whole word is collected,

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Tags;
+using static Tags;
 
 /// <summary>
 /// Pooled message or confirmation dialog; ResetToDefaults clears it for reuse.

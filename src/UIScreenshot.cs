@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tags;
+using static Tags;
 
 /// <summary>
 /// Screenshot overlay that renders through the camera passed in.

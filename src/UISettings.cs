@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using Tags;
+using static Tags;
 using System;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using Tags;
+using static Tags;
 
 /// <summary>
 /// Compact settings menu with icon toggles for mute and vibration, stored straight to PlayerPrefs.

@@ -1,4 +1,3 @@
-using MovementEffects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,7 +69,7 @@ public class UIInGameItemsLoader : MonoBehaviour, IInitialize {
         // Rows are three items wide, e.g. index 7 is row 2, and 10 items give a max row of 3.
         int cury = index / 3;
         int maxY = totalItems / 3;
-        float scrollVal = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(cury, 0, 1, maxY + 1);
+        float scrollVal = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(cury, 0, 1, maxY + 1, 0);
         scroller.verticalNormalizedPosition = scrollVal;
     }
 

@@ -1,0 +1,438 @@
+// Stand-in for the Unity engine's rendering, physics, audio, animation, particle and video
+// components: each keeps its state (a material's colours, a source's isPlaying, a body's
+// velocity) and draws, simulates or plays nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+        public Shader shader;
+        public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+        public int renderQueue;
+        public Material() { }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source)
+        {
+            name = source.name; shader = source.shader;
+            colors = new Dictionary<string, Color>(source.colors);
+            floats = new Dictionary<string, float>(source.floats);
+            textures = new Dictionary<string, Texture>(source.textures);
+        }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public void SetColor(string property, Color value) => colors[property] = value;
+        public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : Color.white;
+        public void SetFloat(string property, float value) => floats[property] = value;
+        public float GetFloat(string property) => floats.TryGetValue(property, out float f) ? f : 0f;
+        public void SetInt(string property, int value) => floats[property] = value;
+        public void SetTexture(string property, Texture value) => textures[property] = value;
+        public Texture GetTexture(string property) => textures.TryGetValue(property, out Texture t) ? t : null;
+        public bool HasProperty(string property) => colors.ContainsKey(property) || floats.ContainsKey(property) || textures.ContainsKey(property);
+        public void EnableKeyword(string k) { }
+        public void DisableKeyword(string k) { }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+        public FilterMode filterMode;
+        public TextureWrapMode wrapMode;
+    }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+
+    public class Texture2D : Texture
+    {
+        Color[] pixels;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        /// <summary>Copies from RenderTexture.active; nothing is rendered, so the pixels stay blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { readFrom = RenderTexture.active; }
+        public RenderTexture readFrom;
+        public void Apply() { applied = true; }
+        public bool applied;
+        public Color[] GetPixels() => (Color[])pixels.Clone();
+        public Color[] GetPixels(int x, int y, int w, int h)
+        {
+            var block = new Color[w * h];
+            for (int j = 0; j < h; j++) Array.Copy(pixels, (y + j) * width + x, block, j * w, w);
+            return block;
+        }
+        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
+        public Color GetPixel(int x, int y) => pixels[y * width + x];
+        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
+        public byte[] EncodeToPNG() => new byte[0];
+        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active;
+        public int depth;
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
+        public bool Create() => true;
+        public void Release() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture;
+        public Rect rect;
+        public Rect textureRect => rect;
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+    }
+
+    public class Mesh : Object
+    {
+        public Vector3[] vertices = new Vector3[0];
+        public int[] triangles = new int[0];
+        public Vector2[] uv = new Vector2[0];
+        public Color[] colors = new Color[0];
+        public Bounds bounds;
+        public void RecalculateNormals() { }
+        public void RecalculateBounds() { }
+    }
+
+    public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        Material[] _materials = new Material[0];
+        public Material[] sharedMaterials { get => _materials; set => _materials = value ?? new Material[0]; }
+        public Material sharedMaterial { get => _materials.FirstOrDefault(); set => _materials = new[] { value }; }
+        /// <summary>As in the engine, reading material gives this renderer its own copy.</summary>
+        public Material material
+        {
+            get
+            {
+                if (_materials.Length == 0 || _materials[0] == null) _materials = new[] { new Material() };
+                if (!owned) { _materials[0] = new Material(_materials[0]); owned = true; }
+                return _materials[0];
+            }
+            set { _materials = new[] { value }; owned = true; }
+        }
+        bool owned;
+        public Material[] materials { get => _materials; set => _materials = value; }
+        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+        public bool receiveShadows;
+        public int sortingOrder;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
+    public class LineRenderer : Renderer { public int positionCount; public float startWidth, endWidth; public void SetPosition(int i, Vector3 p) { } }
+    public class TrailRenderer : Renderer { public float time; public bool emitting = true; public void Clear() { } }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public bool orthographic;
+        public Color backgroundColor;
+        public CameraClearFlags clearFlags;
+        public RenderTexture targetTexture;
+        public Matrix4x4 projectionMatrix = Matrix4x4.identity;
+        public int cullingMask = -1;
+        public int renderCount;
+        public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
+        public static int allCamerasCount => allCameras.Length;
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public float aspect => (float)Screen.width / Screen.height;
+        /// <summary>Renders nothing; counts the request.</summary>
+        public void Render() { renderCount++; }
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            Vector3 v = WorldToViewportPoint(p);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
+        }
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 local = transform.InverseTransformPoint(p);
+            float halfH = orthographic ? orthographicSize : Mathf.Max(local.z, 1e-4f) * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+            return new Vector3(0.5f + local.x / (2 * halfH * aspect), 0.5f + local.y / (2 * halfH), local.z);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float halfH = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+            return transform.TransformPoint(new Vector3((v.x - 0.5f) * 2 * halfH * aspect, (v.y - 0.5f) * 2 * halfH, v.z));
+        }
+    }
+
+    public enum LightType { Spot, Directional, Point }
+    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; public LightType type; }
+
+    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public static class RenderSettings
+    {
+        public static bool fog;
+        public static float fogDensity, fogStartDistance, fogEndDistance = 300f;
+        public static Color fogColor, ambientLight;
+        public static FogMode fogMode = FogMode.ExponentialSquared;
+        public static Material skybox;
+    }
+
+    // Physics: bodies and colliders keep their state; the caller sends the trigger messages.
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity, centerOfMass;
+        public float mass = 1f, drag, angularDrag = 0.05f;
+        public bool isKinematic, useGravity = true, detectCollisions = true;
+        public RigidbodyConstraints constraints;
+        public RigidbodyInterpolation interpolation;
+        public CollisionDetectionMode collisionDetectionMode;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force / mass * Time.fixedDeltaTime;
+        }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += torque / mass; }
+        public void AddExplosionForce(float force, Vector3 position, float radius, float upwards = 0f, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 dir = transform.position - position;
+            if (dir.magnitude <= radius) AddForce((dir.normalized + Vector3.up * upwards) * force * (1 - dir.magnitude / radius), mode);
+        }
+        public void MovePosition(Vector3 p) { transform.position = p; }
+        public void MoveRotation(Quaternion r) { transform.rotation = r; }
+        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
+        public void WakeUp() { }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true, isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+    }
+    public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
+    public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
+    public class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f, height = 2f; }
+    public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
+
+    public class Collision
+    {
+        public Collider collider;
+        public GameObject gameObject => collider.gameObject;
+        public Transform transform => collider.transform;
+        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public Vector3 relativeVelocity;
+    }
+
+    public struct JointLimits { public float min, max, bounciness; }
+    public struct JointSpring { public float spring, damper, targetPosition; }
+    public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }
+    public class Joint : Component { public Rigidbody connectedBody; public Vector3 anchor, axis; public float breakForce = float.PositiveInfinity; }
+    public class HingeJoint : Joint
+    {
+        public JointLimits limits; public JointSpring spring; public JointMotor motor;
+        public bool useLimits, useSpring, useMotor;
+        public float angle, velocity;
+    }
+
+    public class AudioClip : Object
+    {
+        public float length;
+        public int samples, channels = 1, frequency = 44100;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f, time, spatialBlend, panStereo;
+        public bool loop, mute, playOnAwake = true, ignoreListenerPause;
+        public int priority = 128;
+        public Audio.AudioMixerGroup outputAudioMixerGroup;
+        public bool isPlaying { get; private set; }
+        public readonly List<AudioClip> oneShots = new List<AudioClip>();
+        public void Play() { isPlaying = clip != null; time = 0; }
+        public void Play(ulong delay) => Play();
+        public void PlayDelayed(float delay) => Play();
+        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { oneShots.Add(c); }
+        public void Stop() { isPlaying = false; time = 0; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = clip != null; }
+    }
+    public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
+
+    public class RuntimeAnimatorController : Object { }
+    public class AnimationClip : Object { public float length; }
+
+    /// <summary>Keeps its parameters and the last state asked for; the caller sends the animation events.</summary>
+    public class Animator : Behaviour
+    {
+        public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        public readonly List<string> triggers = new List<string>();
+        public string lastPlayed;
+        public float speed = 1f;
+        public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public void SetTrigger(string name) => triggers.Add(name);
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0f;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) ? (int)v : 0;
+        public void Play(string state, int layer = -1, float normalizedTime = 0f) => lastPlayed = state;
+        public void Rebind() { parameters.Clear(); triggers.Clear(); }
+    }
+
+    public class Animation : Behaviour
+    {
+        public AnimationClip clip;
+        public bool isPlaying { get; private set; }
+        public bool Play() { isPlaying = true; return true; }
+        public bool Play(string name) { isPlaying = true; return true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public enum ParticleSystemSimulationSpace { Local, World, Custom }
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+
+    /// <summary>Keeps its settings and play state; simulates no particles.</summary>
+    public class ParticleSystem : Component
+    {
+        public MainModule main { get; } = new MainModule();
+        public EmissionModule emission { get; } = new EmissionModule();
+        public ShapeModule shape { get; } = new ShapeModule();
+        public bool isPlaying { get; private set; }
+        public bool isStopped => !isPlaying;
+        public bool isEmitting => isPlaying;
+        public bool isPaused { get; private set; }
+        public int particleCount { get; private set; }
+        public float time;
+        public void Play() => Play(true);
+        public void Play(bool withChildren) { isPlaying = true; isPaused = false; ForChildren(withChildren, p => p.Play(false)); }
+        public void Stop() => Stop(true);
+        public void Stop(bool withChildren, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { isPlaying = false; ForChildren(withChildren, p => p.Stop(false, behavior)); }
+        public void Pause(bool withChildren = true) { isPaused = true; isPlaying = false; }
+        public void Clear(bool withChildren = true) { particleCount = 0; }
+        public void Emit(int count) { particleCount += count; }
+        public void Simulate(float t, bool withChildren = true, bool restart = true) { time = t; }
+        void ForChildren(bool withChildren, Action<ParticleSystem> act)
+        {
+            if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) act(p);
+        }
+
+        public class MainModule
+        {
+            public MinMaxGradient startColor = new MinMaxGradient(Color.white);
+            public MinMaxCurve startSpeed = 5f, startSize = 1f, startLifetime = 5f, gravityModifier = 0f, startRotation = 0f;
+            public float duration = 5f, simulationSpeed = 1f;
+            public bool loop = true, playOnAwake = true;
+            public ParticleSystemSimulationSpace simulationSpace;
+            public Transform customSimulationSpace;
+            public int maxParticles = 1000;
+        }
+
+        public class EmissionModule
+        {
+            public bool enabled = true;
+            public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
+            readonly List<Burst> bursts = new List<Burst>();
+            public int burstCount => bursts.Count;
+            public Burst GetBurst(int index) => index < bursts.Count ? bursts[index] : new Burst();
+            public void SetBurst(int index, Burst burst) { while (bursts.Count <= index) bursts.Add(new Burst()); bursts[index] = burst; }
+        }
+
+        public class ShapeModule
+        {
+            public bool enabled = true;
+            public float radius = 1f, angle = 25f, arc = 360f;
+            public Vector3 scale = Vector3.one, position;
+        }
+
+        public struct Burst
+        {
+            public float time;
+            public MinMaxCurve count;
+            public int cycleCount;
+            public float repeatInterval;
+            public Burst(float time, short count) { this.time = time; this.count = count; cycleCount = 1; repeatInterval = 0.01f; }
+        }
+
+        public struct MinMaxCurve
+        {
+            public float constant, constantMin, constantMax, curveMultiplier;
+            public MinMaxCurve(float constant) { this.constant = constantMin = constantMax = constant; curveMultiplier = 1; }
+            public MinMaxCurve(float min, float max) { constant = max; constantMin = min; constantMax = max; curveMultiplier = 1; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color, colorMin, colorMax;
+            public MinMaxGradient(Color color) { this.color = colorMin = colorMax = color; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+    }
+    public class ParticleSystemRenderer : Renderer { }
+
+    public class Gradient { public Color Evaluate(float t) => Color.white; }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixerGroup : Object { public AudioMixer audioMixer; }
+
+    /// <summary>Keeps its exposed parameters.</summary>
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        public AudioMixerGroup outputAudioMixerGroup;
+        public bool SetFloat(string name, float value) { values[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
+        public bool ClearFloat(string name) => values.Remove(name);
+        public AudioMixerGroup[] FindMatchingGroups(string path) => new[] { new AudioMixerGroup { name = path, audioMixer = this } };
+    }
+}
+
+namespace UnityEngine.Video
+{
+    public class VideoClip : Object { public double length; }
+
+    /// <summary>Keeps its play state; plays nothing.</summary>
+    public class VideoPlayer : Behaviour
+    {
+        public delegate void EventHandler(VideoPlayer source);
+        public event EventHandler loopPointReached, prepareCompleted, started;
+        public VideoClip clip;
+        public string url;
+        public bool isLooping, playOnAwake = true, isPrepared;
+        public double time;
+        public RenderTexture targetTexture;
+        public Texture texture => targetTexture;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; started?.Invoke(this); }
+        public void Pause() { isPlaying = false; }
+        public void Stop() { isPlaying = false; time = 0; }
+        public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
+        /// <summary>What the player raises when the clip ends.</summary>
+        public void ReachLoopPoint() { loopPointReached?.Invoke(this); }
+    }
+}

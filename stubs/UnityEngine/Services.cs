@@ -1,0 +1,270 @@
+// Stand-in for the Unity engine's runtime services: Application (persistentDataPath from the
+// GAME_DATA_PATH setting), Debug (to the console), PlayerPrefs (kept in a file across runs),
+// Resources, Screen, Input (touches set by the caller), SceneManager and the script attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
+    public enum ThreadPriority { Low, BelowNormal, Normal, High }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        /// <summary>The save folder: the GAME_DATA_PATH environment setting, else ./SaveData.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(Directory.GetCurrentDirectory(), "SaveData");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => true;
+        public static string version => "1.0";
+        public static string identifier => "com.example.game";
+        public static int targetFrameRate = -1;
+        public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
+        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static readonly List<string> openedURLs = new List<string>();
+        public static bool quitRequested;
+        public static void OpenURL(string url) { openedURLs.Add(url); }
+        public static void Quit() { quitRequested = true; }
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild => true;
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void Log(object message, Object context) => Console.WriteLine(message);
+        public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
+        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+        public static void LogError(object message) => Console.WriteLine("Error: " + message);
+        public static void LogError(object message, Object context) => LogError(message);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception e) => LogError(e);
+        public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
+        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
+        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
+    }
+
+    /// <summary>Kept in PlayerPrefs.json in the save folder, written on each change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, JsonElement> values;
+        static string loadedFrom;
+
+        static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        static Dictionary<string, JsonElement> Values
+        {
+            get
+            {
+                if (values == null || loadedFrom != FilePath)
+                {
+                    loadedFrom = FilePath;
+                    values = File.Exists(loadedFrom)
+                        ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(loadedFrom))
+                        : new Dictionary<string, JsonElement>();
+                }
+                return values;
+            }
+        }
+        static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value);
+        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
+        public static bool HasKey(string key) => Values.ContainsKey(key);
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
+        public static void DeleteAll() { Values.Clear(); Save(); }
+        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+    }
+
+    /// <summary>Assets by path. What the build does not hold is art: a blank placeholder of the
+    /// asked type, named after the path.</summary>
+    public static class Resources
+    {
+        public static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        public static T Load<T>(string path) where T : Object
+        {
+            if (assets.TryGetValue(path, out Object o)) return o as T;
+            if (typeof(T) == typeof(AudioClip) || typeof(T) == typeof(Sprite) || typeof(T) == typeof(Texture2D) || typeof(T) == typeof(Material))
+            {
+                T blank = (T)Activator.CreateInstance(typeof(T), true);
+                blank.name = Path.GetFileName(path);
+                return blank;
+            }
+            return null;
+        }
+        public static Object Load(string path) => assets.TryGetValue(path, out Object o) ? o : null;
+        public static T[] LoadAll<T>(string path) where T : Object => assets.Where(a => a.Key.StartsWith(path)).Select(a => a.Value).OfType<T>().ToArray();
+    }
+
+    public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
+
+    public static class Screen
+    {
+        public static int width = 1080, height = 1920;
+        public static float dpi = 420;
+        public static int sleepTimeout;
+        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
+        public static Rect safeArea => new Rect(0, 0, width, height);
+    }
+
+    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { None, Escape = 27, Space = 32, Return = 13, Mouse0 = 323 }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position, deltaPosition, rawPosition;
+        public float deltaTime;
+        public int tapCount;
+        public TouchPhase phase;
+    }
+
+    /// <summary>Input as the device would give it; the start example and tests set the touches.</summary>
+    public static class Input
+    {
+        public static Touch[] touches = new Touch[0];
+        public static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
+        public static int touchCount => touches.Length;
+        public static Touch GetTouch(int index) => touches[index];
+        public static bool multiTouchEnabled = true;
+        public static Vector3 mousePosition;
+        public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKey(KeyCode key) => false;
+        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonUp(int button) => false;
+        public static float GetAxis(string axis) => 0f;
+    }
+
+    public class TextAsset : Object
+    {
+        public string text { get; }
+        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { this.text = text; }
+    }
+
+    public struct LayerMask
+    {
+        public int value;
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+        public static int NameToLayer(string name) => 0;
+        public static int GetMask(params string[] names) => 0;
+    }
+
+    public static class Handheld { public static void Vibrate() { } }
+    public static class SystemInfo { public static string deviceUniqueIdentifier => "stand-in-device"; public static string deviceModel => "stand-in"; }
+
+    [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
+    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+    public class ContextMenu : Attribute { public ContextMenu(string name) { } }
+    public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type t2) { } }
+    public class DisallowMultipleComponent : Attribute { }
+    public class ExecuteInEditMode : Attribute { }
+    public class ExecuteAlways : Attribute { }
+    public class SelectionBaseAttribute : Attribute { }
+    public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+    public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+}
+
+namespace UnityEngine.Serialization
+{
+    public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public string name { get; }
+        public Scene(string name) { this.name = name; }
+        public bool isLoaded => name != null;
+        public int buildIndex => SceneManager.buildOrder.IndexOf(name);
+        public bool IsValid() => name != null;
+        public GameObject[] GetRootGameObjects() { string n = name; return GameObject.live.Where(g => g.transform.parent == null && g.scene.name == n).ToArray(); }
+    }
+
+    /// <summary>Scenes in the build are builders registered with AddToBuild: loading one destroys the
+    /// objects of the scene before (not those kept with DontDestroyOnLoad), runs the builder and raises
+    /// sceneLoaded, at the start of the next frame. A scene not in the build is refused with an error,
+    /// as by the engine.</summary>
+    public static class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        static readonly Dictionary<string, Action> builds = new Dictionary<string, Action>();
+        internal static readonly List<string> buildOrder = new List<string>();
+        static readonly List<(string, AsyncOperation)> pending = new List<(string, AsyncOperation)>();
+        static string active = "";
+        /// <summary>Every scene the game asked for, loaded or refused.</summary>
+        public static readonly List<string> requested = new List<string>();
+
+        public static void AddToBuild(string name, Action build) { builds[name] = build; if (!buildOrder.Contains(name)) buildOrder.Add(name); }
+        public static Scene GetActiveScene() => new Scene(active);
+        public static int sceneCount => 1;
+
+        public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
+        public static void LoadScene(int index) => LoadScene(buildOrder[index]);
+        public static void LoadScene(string name, LoadSceneMode mode) => LoadSceneAsync(name, mode);
+        public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(buildOrder[index]);
+        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
+        {
+            requested.Add(name);
+            if (!builds.ContainsKey(name))
+            {
+                Debug.LogError($"Scene '{name}' couldn't be loaded because it has not been added to the build settings.");
+                return null;
+            }
+            var op = new AsyncOperation();
+            pending.Add((name, op));
+            return op;
+        }
+
+        internal static void LoadPending()
+        {
+            foreach (var (name, op) in pending.ToArray())
+            {
+                pending.Remove((name, op));
+                Scene old = GetActiveScene();
+                foreach (GameObject go in GameObject.live.ToArray())
+                    if (go.transform.parent == null && !go.dontDestroyOnLoad) go.DestroyNow();
+                if (old.name != "") sceneUnloaded?.Invoke(old);
+                active = name;
+                Time.LevelLoaded();
+                builds[name]();
+                op.Complete();
+                sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
+            }
+        }
+
+        internal static void Reset() { pending.Clear(); requested.Clear(); active = ""; sceneLoaded = null; sceneUnloaded = null; }
+    }
+}
