@@ -23,6 +23,9 @@ public static class SplashScene
     public static TextAsset DataFile(string name) =>
         new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", name))) { name = name };
 
+    /// <summary>Where a test hands the pool its prefabs, as the scene's pool would hold them.</summary>
+    public static Action<System.Collections.Generic.List<GameObject>> AddPoolPrefabs;
+
     /// <summary>Registers the splash scene with the engine stand-in; it is built when loaded.</summary>
     public static void AddToBuild() => SceneManager.AddToBuild(GameLevels.SplashScreen.ToString(), Build);
 
@@ -65,6 +68,7 @@ public static class SplashScene
         game.WaterBoundsMat = new Material(); game.ColorEnvMat = new Material();
         game.boostLoop = game.gameObject.AddComponent<AudioSource>();
 
+        AddPoolPrefabs?.Invoke(parent.GetComponentInChildren<ObjectPool>(true).Prefabs);
         parent.SetActive(true);
         splashGO.SetActive(true);
     }

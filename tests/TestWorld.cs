@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -25,12 +26,24 @@ public static class TestWorld
         }
     }
 
-    /// <summary>Loads the splash scene and runs frames until it asks for the main level.</summary>
-    public static void Boot(bool newSaveFolder = true)
+    /// <summary>Loads the splash scene (its pool holding the given prefabs) and runs frames until it
+    /// asks for the main level.</summary>
+    public static void Boot(bool newSaveFolder = true, Action<List<GameObject>> prefabs = null)
     {
         Reset(newSaveFolder);
+        SplashScene.AddPoolPrefabs = prefabs;
         SplashScene.AddToBuild();
         SceneManager.LoadScene(GameLevels.SplashScreen.ToString());
         Assert.True(Frames.RunUntil(() => SceneManager.requested.Contains(GameLevels.MainLevel.ToString()), 5000));
+    }
+
+    /// <summary>A prefab as the pool holds it: inactive, kept across scene loads, tagged and named.</summary>
+    public static GameObject Prefab(string name, Tags.GameTags tag, params Type[] components)
+    {
+        var go = new GameObject(name) { tag = Tags.GetTagFor(tag) };
+        go.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(go);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
     }
 }
