@@ -429,24 +429,24 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
         {
             returnSource = audioSourcePool[audioSourcePool.Count - 1];
             audioSourcePool.RemoveAt(audioSourcePool.Count - 1);
-
-            // Music sources are not added to either tracking list; the playlist tracks its own
-            // source.
-            if (type == SourceType.SFX)
-            {
-                if (isLoop)
-                {
-                    loopingSources.Add(returnSource);
-                }
-                else
-                {
-                    playingSources.Add(returnSource);
-                }
-            }
         }
         else
         {
             returnSource = this.gameObject.AddComponent<AudioSource>();
+        }
+
+        // Music sources are not added to either tracking list; the playlist tracks its own
+        // source.
+        if (type == SourceType.SFX)
+        {
+            if (isLoop)
+            {
+                loopingSources.Add(returnSource);
+            }
+            else
+            {
+                playingSources.Add(returnSource);
+            }
         }
 
         ConnectSourceToGroup(returnSource, type);

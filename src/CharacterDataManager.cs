@@ -269,7 +269,7 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
 
     /// <summary>
     /// Marks items whose requirement is now met as New and returns them; each item is reported once
-    /// per Checked-to-New change.
+    /// per Locked-to-New change.
     /// </summary>
     public List<InGameItem> CheckForNewItemStatus()
     {
@@ -288,10 +288,10 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
                 switch(currItem._CostType)
                 {
                     case InGameItem.CostType.Gems:
-                        // Only items still Checked can become New, so an item already marked New
+                        // Only items still Locked can become New, so an item already marked New
                         // is not reported again.
                         if (VELTEREL_WB_Singleton<GameManager>.Instance.GetGemsBalance() >= currItem._Cost && 
-                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Checked)
+                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Locked)
                         {
                             newItems.Add(currItem);
                             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetGameItemStatus(currItem._ID, NewItemStatus.New);
@@ -299,7 +299,7 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
                         break;
                     case InGameItem.CostType.Words:
                         if (VELTEREL_WB_Singleton<GameStatistics>.Instance.GetStatValue("STAT_WORDS_COLLECTED") >= currItem._Cost &&
-                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Checked)
+                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Locked)
                         {
                             newItems.Add(currItem);
                             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetGameItemStatus(currItem._ID, NewItemStatus.New);
@@ -307,7 +307,7 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
                         break;
                     case InGameItem.CostType.Score:
                         if (VELTEREL_WB_Singleton<GameStatistics>.Instance.GetStatValue("STAT_HIGHSCORE") >= currItem._Cost &&
-                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Checked)
+                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Locked)
                         {
                             newItems.Add(currItem);
                             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetGameItemStatus(currItem._ID, NewItemStatus.New);
@@ -315,7 +315,7 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
                         break;
                     case InGameItem.CostType.Level:
                         if (VELTEREL_WB_Singleton<GameStatistics>.Instance.GetStatValue("STAT_PLAYER_LEVEL") >= currItem._Cost &&
-                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Checked)
+                            VELTEREL_WB_Singleton<GameDataManager>.Instance.GetGameItemStatus(currItem._ID) == NewItemStatus.Locked)
                         {
                             newItems.Add(currItem);
                             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetGameItemStatus(currItem._ID, NewItemStatus.New);

@@ -21,6 +21,7 @@ public class ColorSplashFX : MonoBehaviour
         var main = ps.main;
         main.startColor = splashColor;
         ps.Play();
+        StartCoroutine(AutoReturn());
     }
 
     /// <summary>

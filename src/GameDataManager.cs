@@ -336,6 +336,9 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     }
 
     virtualItemsDataList.Clear ();
+    foreach (VirtualItem vi in new VirtualAssets ().GetVirtualItems ()) {
+      AddNewVirtualItemEntry (vi.ItemID, vi.DefaultBalance);
+    }
   }
 
   void AddNewVirtualItemEntry(string id, int balance)

@@ -40,6 +40,23 @@ public class ObjectPool : VELTEREL_WB_Singleton<ObjectPool>
         {
             RegisterPrefab(Prefabs[i]);
         }
+        LevelLoader.beforeLevelLoad += LevelLoader_beforeLevelLoad;
+    }
+
+    /// <summary>
+    /// Every item still handed out belongs to the scene that is leaving, so all come back before a
+    /// level load; the callbacks given when they were taken are dropped with that scene.
+    /// </summary>
+    private void LevelLoader_beforeLevelLoad(string levelName)
+    {
+        onReturnCallbacks.Clear();
+        foreach (PooledPrefab pooled in prefabsByKey.Values)
+        {
+            foreach (GameObject item in pooled.instances.ToArray())
+            {
+                ReturnItemToPool(item);
+            }
+        }
     }
 
     /// <summary>

@@ -21,6 +21,7 @@ public class UIGemFragments : MonoBehaviour {
         RectTransformUtility.ScreenPointToLocalPointInRectangle(
                         transform as RectTransform, screenPos, parentCanvas.worldCamera, out posInLocalSpaceToTweenTo);
 
+        gemTweensCompleted = 0;
         VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("GemExplode", 1f, .95f);
         VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("GemExplode", 1f, 1f);
         VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("GemExplode", 1f, 1.1f);
@@ -52,8 +53,7 @@ public class UIGemFragments : MonoBehaviour {
     }
 
     void GemTweenComplete() {
-        // The object hides when the last gem lands; the counter is never reset, so a later
-        // Initialize on the same object does not hide it again.
+        // The object hides when the last gem lands.
         gemTweensCompleted++;
         if (gemTweensCompleted == gems.Length) {
             gameObject.SetActive(false);

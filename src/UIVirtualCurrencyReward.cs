@@ -17,6 +17,7 @@ public class UIVirtualCurrencyReward : MonoBehaviour
         this.onCompleteCallback = onComplete;
 
         BurstFX.Play(true);
+        VELTEREL_WB_Singleton<GameManager>.Instance.GiveVirtualCurrency(CurrencyType.Gems, amt);
         if (onComplete != null)
         {
             // The callback runs immediately, not when the particles finish.

@@ -106,6 +106,9 @@ public class UIInGameItem : MonoBehaviour {
         // The balance is checked before anything is granted, so a failed purchase never marks the
         // item as bought.
         if (VELTEREL_WB_Singleton<GameManager>.Instance.GetGemsBalance() >= item._Cost) {
+            // Gems are taken before the item is marked bought; Select then saves it as current and
+            // notifies the other tiles.
+            VELTEREL_WB_Singleton<GameManager>.Instance.ConsumeVirtualCurrency(CurrencyType.Gems, item._Cost);
             switch (item._ItemType) {
                 case InGameItem.ItemType.Character:
                     VELTEREL_WB_Singleton<GameDataManager>.Instance.SetCharacterBought(item._ID);
@@ -115,9 +118,6 @@ public class UIInGameItem : MonoBehaviour {
                     break;
             }
 
-            // Gems are taken after the item is marked bought; Select then saves it as current and
-            // notifies the other tiles.
-            VELTEREL_WB_Singleton<GameManager>.Instance.ConsumeVirtualCurrency(CurrencyType.Gems, item._Cost);
             Select();
         }
         else {

@@ -13,13 +13,10 @@ public class UnityIAPManager : VELTEREL_WB_Singleton<UnityIAPManager>, IInitCall
 
 	public static event IAPPurchaseEvent onSuccessfulIAPPurchase;
 
-	// The store listing is not part of the source: remove-ads is the game's own id, the gem pack ids
-	// and amounts are this build's. The index in this list is what GetProductIDForIndex hands out.
+	// The store listing is not part of the source: remove-ads is the only product the game names.
+	// The index in this list is what GetProductIDForIndex hands out.
 	private List<VELTEREL_IAPData> iapProducts = new List<VELTEREL_IAPData> {
-		new VELTEREL_IAPData("velterel_jd_remove_ads", "Remove Ads", new List<VELTEREL_IAPVirtualItemData> { new VELTEREL_IAPVirtualItemData("velterel_jd_remove_ads", 1) }, "", VELTEREL_IAPData.IAPType.NonConsumable),
-		new VELTEREL_IAPData("velterel_jd_gems_500", "500 Gems", new List<VELTEREL_IAPVirtualItemData> { new VELTEREL_IAPVirtualItemData("Gems", 500) }),
-		new VELTEREL_IAPData("velterel_jd_gems_1500", "1500 Gems", new List<VELTEREL_IAPVirtualItemData> { new VELTEREL_IAPVirtualItemData("Gems", 1500) }),
-		new VELTEREL_IAPData("velterel_jd_gems_5000", "5000 Gems", new List<VELTEREL_IAPVirtualItemData> { new VELTEREL_IAPVirtualItemData("Gems", 5000) })
+		new VELTEREL_IAPData("velterel_jd_remove_ads", "Remove Ads", new List<VELTEREL_IAPVirtualItemData> { new VELTEREL_IAPVirtualItemData("velterel_jd_remove_ads", 1) }, "", VELTEREL_IAPData.IAPType.NonConsumable)
 	};
 
 	private IStoreController storeController;

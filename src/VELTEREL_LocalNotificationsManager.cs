@@ -36,10 +36,12 @@ public class VELTEREL_LocalNotificationsManager : VELTEREL_WB_Singleton<VELTEREL
 
 	public void CancelAllNotifications ()
 	{
+		NPBinding.NotificationService.CancelAllLocalNotifications();
 	}
 
 	private void CreateAllNotifications ()
 	{
+		GameDataManager.Instance.SetRewardID(NPBinding.NotificationService.ScheduleLocalNotification(CreateNotification("Offline earnings", "Your offline earnings are full. Come back and collect them!", GameManager.MaxOfflineRewardsTime, eNotificationRepeatInterval.NONE)));
 	}
 
 	private CrossPlatformNotification CreateNotification (string title, string msg, long _fireAfterSec, eNotificationRepeatInterval _repeatInterval)

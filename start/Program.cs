@@ -60,10 +60,11 @@ public static class SplashScene
         audio.InitialPoolSize = 4;
         var scoring = parent.GetComponentInChildren<ScoringSystem>(true);
         scoring.distanceScoringObj = new GameObject("DistanceScoring");
+        scoring.scoringType = ScoringSystemType.Continuous;
         var game = parent.GetComponentInChildren<GameManager>(true);
-        // The punch force grows with the meter's value; the move step follows the force left.
-        game.ForceCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        game.ForceMoveCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        // The punch is strongest at the meter's centre; the move step shrinks as the force drains.
+        game.ForceCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
+        game.ForceMoveCurve = AnimationCurve.Linear(0f, 1f, 1f, 0f);
         game.PathMat = new Material(); game.BGMat = new Material(); game.WaterMat = new Material();
         game.WaterBoundsMat = new Material(); game.ColorEnvMat = new Material();
         game.boostLoop = game.gameObject.AddComponent<AudioSource>();

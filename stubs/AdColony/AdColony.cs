@@ -44,6 +44,17 @@ namespace AdColony
         public static event Action<InterstitialAd> OnClosed;
         public static event Action<InterstitialAd> OnExpiring;
 
+        /// <summary>An engine reset is a new app start: the listeners and zones of the last one are gone.</summary>
+        static Ads()
+        {
+            UnityEngine.Frames.onReset += () =>
+            {
+                configuredZones.Clear();
+                OnRequestInterstitial = null; OnRequestInterstitialFailedWithZone = null; OnOpened = null;
+                OnRewardGranted = null; OnClosed = null; OnExpiring = null;
+            };
+        }
+
         public static void Configure(string appId, AppOptions appOptions, params string[] zoneIds)
         {
             configuredZones.Clear();

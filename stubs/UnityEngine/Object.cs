@@ -213,7 +213,7 @@ namespace UnityEngine
             if (type == typeof(RectTransform) && !(transform is RectTransform))
             {
                 var rect = new RectTransform();
-                rect.CopyFrom(transform);
+                rect.TakePlaceOf(transform);
                 components[components.IndexOf(transform)] = rect;
                 rect.gameObject = this;
                 transform = rect;

@@ -265,6 +265,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void Reset() { pending.Clear(); requested.Clear(); active = ""; sceneLoaded = null; sceneUnloaded = null; }
+        internal static void Reset() { pending.Clear(); requested.Clear(); builds.Clear(); buildOrder.Clear(); active = ""; sceneLoaded = null; sceneUnloaded = null; }
     }
 }

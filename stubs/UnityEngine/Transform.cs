@@ -18,6 +18,15 @@ namespace UnityEngine
 
         internal void CopyFrom(Transform t) { localPosition = t.localPosition; localRotation = t.localRotation; localScale = t.localScale; }
 
+        /// <summary>Takes t's place in the hierarchy, as a RectTransform added over a Transform does.</summary>
+        internal void TakePlaceOf(Transform t)
+        {
+            CopyFrom(t);
+            _parent = t._parent;
+            if (_parent != null) _parent.children[_parent.children.IndexOf(t)] = this;
+            foreach (Transform c in t.children) { c._parent = this; children.Add(c); }
+        }
+
         public Transform parent { get => _parent; set => SetParent(value); }
         public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount => children.Count;
