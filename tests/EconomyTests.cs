@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static MainLevel;
+using static TestWorld;
 
 /// <summary>J15 upgrades, J16 offline earnings, J17 objectives.</summary>
 public class EconomyTests

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static Tags;
+using static TestWorld;
 
 /// <summary>
 /// The main level as the engine would load it: its scene (the camera) and the prefabs its pool
@@ -228,13 +229,4 @@ public static class MainLevel
         popup.SSTex = Child<RawImage>(go, "Screenshot");
         return go;
     }
-
-    public static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
-    public static T Child<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
 }

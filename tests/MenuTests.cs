@@ -2,44 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using RalraTo;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestWorld;
 
 /// <summary>The shop (J18), settings and audio (J19) and the menus (J20), from their buttons.</summary>
 public class MenuTests
 {
     // ---------- builders ----------
 
-    /// <summary>A pooled UI prefab; each public object field of its components is a child holding
-    /// that component, as the prefab's references would be.</summary>
+    /// <summary>A pooled UI prefab, its components filled as the prefab's references would be.</summary>
     static GameObject Screen(string name, params Type[] components)
     {
         var go = TestWorld.Prefab(name, Tags.GameTags.UI, components);
         foreach (Type t in components) Fill(go.GetComponent(t));
-        return go;
-    }
-
-    static void Fill(Component c)
-    {
-        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-            if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
-            else if (f.FieldType == typeof(Transform)) f.SetValue(c, Child(c.gameObject, f.Name).transform);
-            else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, Child(c.gameObject, f.Name).AddComponent(f.FieldType));
-        }
-    }
-
-    static GameObject Child(GameObject parent, string name, params Type[] components)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform);
-        foreach (Type t in components) Fill(go.AddComponent(t));
         return go;
     }
 

@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Tags;
+using static TestWorld;
 
 /// <summary>J9 obstacles, J10 pickups, J11 scoring, J12 end of run, on a main level built from pool prefabs.</summary>
 public class RunEndTests
@@ -22,35 +23,6 @@ public class RunEndTests
         return go;
     }
 
-    static void Fill(Component c)
-    {
-        if (c.GetType().Assembly != typeof(GameManager).Assembly) return;
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
-                Type ft = f.FieldType;
-                object v = f.GetValue(c);
-                if (ft.IsArray && v == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null) f.SetValue(c, Activator.CreateInstance(ft));
-                else if (ft == typeof(GameObject) && (UnityEngine.Object)v == null) f.SetValue(c, Child(c, f.Name));
-                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (UnityEngine.Object)v == null)
-                {
-                    GameObject child = Child(c, f.Name);
-                    Component added = ft == typeof(Transform) || ft == typeof(RectTransform) ? child.transform : child.AddComponent(ft);
-                    f.SetValue(c, added);
-                    Fill(added);
-                }
-            }
-    }
-
-    static GameObject Child(Component parent, string name)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform);
-        return go;
-    }
-
     /// <summary>The end-of-run and pickup prefabs, added where the main level's list lacks them.</summary>
     static void Prefabs(List<GameObject> list)
     {
@@ -64,7 +36,7 @@ public class RunEndTests
         var words = P(more, "UI_PickupWordProcessor", GameTags.UI, typeof(Canvas), typeof(UIPickupWordProcessor));
         var fragments = words.GetComponent<UIPickupWordProcessor>().GemsFragmentsScript;
         var gems = new Image[3];
-        for (int i = 0; i < 3; i++) gems[i] = Child(fragments, "Gem" + i).AddComponent<Image>();
+        for (int i = 0; i < 3; i++) gems[i] = Child(fragments.gameObject, "Gem" + i, typeof(RectTransform)).AddComponent<Image>();
         typeof(UIGemFragments).GetField("gems", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fragments, gems);
         P(more, "UI_GameScorePointer", GameTags.UI, typeof(UIGameScorePointer));
         P(more, "UI_CollectPopUp", GameTags.UI, typeof(UICollectPopUp));

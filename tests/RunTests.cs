@@ -205,7 +205,7 @@ public class RunTests
         Enter();
         Assert.Equal(WeatherType.Rainy, game.currWeather);
         Assert.True(rain.isPlaying);
-        MainLevel.Child(platform, "Clouds").AddComponent<CloudCreator>();
+        TestWorld.Child(platform, "Clouds").AddComponent<CloudCreator>();
         Frames.RunSeconds(2.1f);
         Assert.Equal(VELTEREL_Utilities.hexToColor("E3E3E3FF"), game.BGMat.GetColor("_TopColor"));
         Assert.Equal(VELTEREL_Utilities.hexToColor("639CB8FF"), game.WaterMat.color);

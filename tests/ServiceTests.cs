@@ -9,19 +9,13 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
+using static TestWorld;
 using Object = UnityEngine.Object;
 
 /// <summary>J21 to J26: store, ads, social, notifications, sharing, analytics and haptics.</summary>
 public class ServiceTests
 {
     const string RemoveAds = "velterel_jd_remove_ads";
-
-    static T Child<T>(GameObject parent) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
-    }
 
     /// <summary>A scene object: built inactive so its fields are set before OnEnable, as a loaded scene's are.</summary>
     static T Ui<T>(Action<T> setup = null) where T : Component

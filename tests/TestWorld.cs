@@ -46,4 +46,41 @@ public static class TestWorld
         foreach (Type t in components) go.AddComponent(t);
         return go;
     }
+
+    /// <summary>Fills a component of the game as a scene prefab has it: its public and [SerializeField]
+    /// arrays and lists start empty, as the engine's serializer gives them, and its empty object
+    /// references are child objects (a referenced component itself filled in turn).</summary>
+    public static void Fill(Component c)
+    {
+        if (c.GetType().Assembly != typeof(GameManager).Assembly) return;
+        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                Type ft = f.FieldType;
+                object v = f.GetValue(c);
+                if (ft.IsArray && v == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && v == null) f.SetValue(c, Activator.CreateInstance(ft));
+                else if (ft == typeof(GameObject) && (UnityEngine.Object)v == null) f.SetValue(c, Child(c.gameObject, f.Name, typeof(RectTransform)));
+                else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (UnityEngine.Object)v == null)
+                {
+                    GameObject child = Child(c.gameObject, f.Name, typeof(RectTransform));
+                    Component added = ft == typeof(Transform) || ft == typeof(RectTransform) ? child.transform : child.AddComponent(ft);
+                    f.SetValue(c, added);
+                    Fill(added);
+                }
+            }
+    }
+
+    /// <summary>A child object of parent holding the given components, each filled.</summary>
+    public static GameObject Child(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        foreach (Type t in components) Fill(go.AddComponent(t));
+        return go;
+    }
+
+    /// <summary>A child object holding a T (named after T unless named).</summary>
+    public static T Child<T>(GameObject parent, string name = null) where T : Component => Child(parent, name ?? typeof(T).Name).AddComponent<T>();
 }
