@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class UICharacterSelector : MonoBehaviour, IInitialize {
+public class UICharacterSelector : MonoBehaviour {
 
 	public GameObject UINextButton;
 	public GameObject UIPrevButton;

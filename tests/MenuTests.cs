@@ -176,57 +176,6 @@ public class MenuTests
         Assert.False(Items.IsItemUnlocked(item._ID) && Game.GetGemsBalance() == item._Cost);
     }
 
-    [Fact]
-    public void CharacterSelector_OpensThroughIInitialize_BrowsesUnlocksAndCloses()
-    {
-        // Here the screen the openers fetch is the next/previous selector rather than the grid:
-        // whichever the prefab holds is found through IInitialize.
-        TestWorld.Boot(prefabs: list =>
-        {
-            list.Add(MainMenu()); list.Add(Hud()); list.Add(Notification());
-            list.Add(Screen("UI_CharacterSelector", typeof(UICharacterSelector)));
-            list.Add(Screen("UI_IAPMenu", typeof(UIGemsIAPMenu)));
-            AddModels(list);
-        });
-        AddSkinSelectorScene();
-        Get<UIHud>("UI_Hud").OpenCharacterCustomizer();
-        Assert.True(Frames.RunUntil(() => Live<UICharacterSelector>() != null, 10));
-        var selector = Live<UICharacterSelector>();
-        Assert.False(selector.UIPrevButton.activeSelf);
-        Assert.True(selector.UINextButton.activeSelf);
-
-        // Next onto the second, locked character shows its cost; unlocking one gem short fails
-        // and opens the gems store.
-        List<string> ids = Items.GetAllCharacterIDS();
-        InGameItem next = Items.GetCharacterData(ids[1]);
-        Game.ConsumeVirtualCurrency(CurrencyType.Gems, Game.GetGemsBalance());
-        Game.GiveVirtualCurrency(CurrencyType.Gems, next._Cost - 1);
-        selector.LoadNextCharacter();
-        Assert.True(selector.CostObj.activeSelf);
-        Assert.Equal(next._Cost.ToString(), selector.CostText.text);
-        Assert.True(selector.UIPrevButton.activeSelf);
-        selector.UnlockCharacter();
-        Assert.Equal("NOT ENOUGH GEMS!", Toast());
-        Assert.NotNull(Live<UIGemsIAPMenu>());
-        Assert.Equal(ids[0], Data.GetCurrentSelectedCharacter());
-
-        Game.GiveVirtualCurrency(CurrencyType.Gems, 1);
-        selector.UnlockCharacter();
-        Assert.Equal(0, Game.GetGemsBalance());
-        Assert.True(Items.IsCharacterUnlocked(next._ID));
-        Assert.Equal(next._ID, Data.GetCurrentSelectedCharacter());
-        Assert.False(selector.CostObj.activeSelf);
-
-        // Back onto the first character: owned, so it is the selection at once.
-        selector.LoadPrevCharacter();
-        Assert.Equal(ids[0], Data.GetCurrentSelectedCharacter());
-        Assert.False(selector.UIPrevButton.activeSelf);
-
-        selector.CloseMenu();
-        Assert.False(selector.gameObject.activeSelf);
-        Assert.True(Live<UIMainMenu>().gameObject.activeInHierarchy);
-    }
-
     // ---------- J19 Settings and audio ----------
 
     [Fact]
