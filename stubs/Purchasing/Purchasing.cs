@@ -60,7 +60,6 @@ namespace UnityEngine.Purchasing
     {
         public decimal localizedPrice { get; private set; }
         public string localizedPriceString { get; private set; } = string.Empty;
-        public string localizedTitle { get; private set; } = string.Empty;
     }
 
     public class Product

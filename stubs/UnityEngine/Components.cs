@@ -13,10 +13,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         public Shader shader;
-        public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-        public int renderQueue;
+        public Vector2 mainTextureOffset;
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
@@ -24,31 +22,20 @@ namespace UnityEngine
             name = source.name; shader = source.shader;
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
-            textures = new Dictionary<string, Texture>(source.textures);
         }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public void SetColor(string property, Color value) => colors[property] = value;
         public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : Color.white;
         public void SetFloat(string property, float value) => floats[property] = value;
         public float GetFloat(string property) => floats.TryGetValue(property, out float f) ? f : 0f;
         public void SetInt(string property, int value) => floats[property] = value;
-        public void SetTexture(string property, Texture value) => textures[property] = value;
-        public Texture GetTexture(string property) => textures.TryGetValue(property, out Texture t) ? t : null;
-        public bool HasProperty(string property) => colors.ContainsKey(property) || floats.ContainsKey(property) || textures.ContainsKey(property);
-        public void EnableKeyword(string k) { }
-        public void DisableKeyword(string k) { }
     }
 
     public class Texture : Object
     {
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
@@ -70,10 +57,6 @@ namespace UnityEngine
             return block;
         }
         public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
-        public byte[] EncodeToPNG() => new byte[0];
-        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
     }
 
     public class RenderTexture : Texture
@@ -83,7 +66,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public bool Create() => true;
-        public void Release() { }
     }
 
     public class Sprite : Object
@@ -97,12 +79,8 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public int[] triangles = new int[0];
-        public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
         public Bounds bounds;
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class MeshFilter : Component { public Mesh mesh, sharedMesh; }
@@ -111,7 +89,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         Material[] _materials = new Material[0];
-        public Material[] sharedMaterials { get => _materials; set => _materials = value ?? new Material[0]; }
         public Material sharedMaterial { get => _materials.FirstOrDefault(); set => _materials = new[] { value }; }
         /// <summary>As in the engine, reading material gives this renderer its own copy.</summary>
         public Material material
@@ -125,11 +102,8 @@ namespace UnityEngine
             set { _materials = new[] { value }; owned = true; }
         }
         bool owned;
-        public Material[] materials { get => _materials; set => _materials = value; }
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-        public bool receiveShadows;
         public int sortingOrder;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -137,23 +111,16 @@ namespace UnityEngine
     public class LineRenderer : Renderer { public int positionCount; public float startWidth, endWidth; public void SetPosition(int i, Vector3 p) { } }
     public class TrailRenderer : Renderer { public float time; public bool emitting = true; public void Clear() { } }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
         public bool orthographic;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags;
         public RenderTexture targetTexture;
         public Matrix4x4 projectionMatrix = Matrix4x4.identity;
-        public int cullingMask = -1;
         public int renderCount;
         public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
         public static int allCamerasCount => allCameras.Length;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public float aspect => (float)Screen.width / Screen.height;
         /// <summary>Renders nothing; counts the request.</summary>
         public void Render() { renderCount++; }
@@ -179,30 +146,21 @@ namespace UnityEngine
     public enum LightType { Spot, Directional, Point }
     public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; public LightType type; }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
     public static class RenderSettings
     {
         public static bool fog;
         public static float fogDensity, fogStartDistance, fogEndDistance = 300f;
-        public static Color fogColor, ambientLight;
-        public static FogMode fogMode = FogMode.ExponentialSquared;
-        public static Material skybox;
+        public static Color fogColor;
     }
 
     // Physics: bodies and colliders keep their state; the caller sends the trigger messages.
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126 }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity, centerOfMass;
+        public Vector3 velocity, angularVelocity;
         public float mass = 1f, drag, angularDrag = 0.05f;
         public bool isKinematic, useGravity = true, detectCollisions = true;
-        public RigidbodyConstraints constraints;
-        public RigidbodyInterpolation interpolation;
-        public CollisionDetectionMode collisionDetectionMode;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -216,10 +174,6 @@ namespace UnityEngine
             Vector3 dir = transform.position - position;
             if (dir.magnitude <= radius) AddForce((dir.normalized + Vector3.up * upwards) * force * (1 - dir.magnitude / radius), mode);
         }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion r) { transform.rotation = r; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
     }
 
     public class Collider : Component
@@ -233,15 +187,6 @@ namespace UnityEngine
     public class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f, height = 2f; }
     public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
 
-    public class Collision
-    {
-        public Collider collider;
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Vector3 relativeVelocity;
-    }
-
     public struct JointLimits { public float min, max, bounciness; }
     public struct JointSpring { public float spring, damper, targetPosition; }
     public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }
@@ -249,14 +194,14 @@ namespace UnityEngine
     public class HingeJoint : Joint
     {
         public JointLimits limits; public JointSpring spring; public JointMotor motor;
-        public bool useLimits, useSpring, useMotor;
+        public bool useLimits, useSpring;
         public float angle, velocity;
     }
 
     public class AudioClip : Object
     {
         public float length;
-        public int samples, channels = 1, frequency = 44100;
+        public int samples, frequency = 44100;
     }
 
     public class AudioSource : Behaviour
@@ -267,18 +212,14 @@ namespace UnityEngine
         public int priority = 128;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         public bool isPlaying { get; private set; }
-        public readonly List<AudioClip> oneShots = new List<AudioClip>();
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { oneShots.Add(c); }
         public void Stop() { isPlaying = false; time = 0; }
         public void Pause() { isPlaying = false; }
         public void UnPause() { isPlaying = clip != null; }
     }
     public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
-    public class RuntimeAnimatorController : Object { }
     public class AnimationClip : Object { public float length; }
 
     /// <summary>Keeps its parameters and the last state asked for; the caller sends the animation events.</summary>
@@ -288,18 +229,12 @@ namespace UnityEngine
         public readonly List<string> triggers = new List<string>();
         public string lastPlayed;
         public float speed = 1f;
-        public bool applyRootMotion, keepAnimatorControllerStateOnDisable;
-        public RuntimeAnimatorController runtimeAnimatorController;
+        public bool applyRootMotion;
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0f;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) ? (int)v : 0;
         public void Play(string state, int layer = -1, float normalizedTime = 0f) => lastPlayed = state;
-        public void Rebind() { parameters.Clear(); triggers.Clear(); }
     }
 
     public class Animation : Behaviour
@@ -311,7 +246,6 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
     /// <summary>Keeps its settings and play state; simulates no particles.</summary>
@@ -321,19 +255,14 @@ namespace UnityEngine
         public EmissionModule emission { get; } = new EmissionModule();
         public ShapeModule shape { get; } = new ShapeModule();
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
-        public bool isEmitting => isPlaying;
         public bool isPaused { get; private set; }
         public int particleCount { get; private set; }
-        public float time;
         public void Play() => Play(true);
         public void Play(bool withChildren) { isPlaying = true; isPaused = false; ForChildren(withChildren, p => p.Play(false)); }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { isPlaying = false; ForChildren(withChildren, p => p.Stop(false, behavior)); }
         public void Pause(bool withChildren = true) { isPaused = true; isPlaying = false; }
         public void Clear(bool withChildren = true) { particleCount = 0; }
-        public void Emit(int count) { particleCount += count; }
-        public void Simulate(float t, bool withChildren = true, bool restart = true) { time = t; }
         void ForChildren(bool withChildren, Action<ParticleSystem> act)
         {
             if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) act(p);
@@ -345,9 +274,7 @@ namespace UnityEngine
             public MinMaxCurve startSpeed = 5f, startSize = 1f, startLifetime = 5f, gravityModifier = 0f, startRotation = 0f;
             public float duration = 5f, simulationSpeed = 1f;
             public bool loop = true, playOnAwake = true;
-            public ParticleSystemSimulationSpace simulationSpace;
             public Transform customSimulationSpace;
-            public int maxParticles = 1000;
         }
 
         public class EmissionModule
@@ -355,7 +282,6 @@ namespace UnityEngine
             public bool enabled = true;
             public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
             readonly List<Burst> bursts = new List<Burst>();
-            public int burstCount => bursts.Count;
             public Burst GetBurst(int index) => index < bursts.Count ? bursts[index] : new Burst();
             public void SetBurst(int index, Burst burst) { while (bursts.Count <= index) bursts.Add(new Burst()); bursts[index] = burst; }
         }
@@ -392,8 +318,6 @@ namespace UnityEngine
         }
     }
     public class ParticleSystemRenderer : Renderer { }
-
-    public class Gradient { public Color Evaluate(float t) => Color.white; }
 }
 
 namespace UnityEngine.Audio
@@ -407,7 +331,6 @@ namespace UnityEngine.Audio
         public AudioMixerGroup outputAudioMixerGroup;
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => values.Remove(name);
         public AudioMixerGroup[] FindMatchingGroups(string path) => new[] { new AudioMixerGroup { name = path, audioMixer = this } };
     }
 }
@@ -420,7 +343,7 @@ namespace UnityEngine.Video
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-        public event EventHandler loopPointReached, prepareCompleted, started;
+        public event EventHandler prepareCompleted, started;
         public VideoClip clip;
         public string url;
         public bool isLooping, playOnAwake = true, isPrepared;
@@ -432,7 +355,5 @@ namespace UnityEngine.Video
         public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; time = 0; }
         public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
-        /// <summary>What the player raises when the clip ends.</summary>
-        public void ReachLoopPoint() { loopPointReached?.Invoke(this); }
     }
 }

@@ -132,8 +132,6 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray()) if (c.owner == owner && (match == null || match(c))) c.stopped = true;
         }
 
-        internal static bool HasCoroutine(MonoBehaviour owner, string methodName) => coroutines.Any(c => c.owner == owner && !c.stopped && !c.done && c.methodName == methodName);
-
         static void Resume(Func<Coroutine, bool> phase)
         {
             foreach (Coroutine c in coroutines.ToArray())
@@ -191,7 +189,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
         public int priority;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
@@ -257,9 +254,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime = 0.02f;
-        public static float fixedTime => time;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
         static float levelLoadTime;

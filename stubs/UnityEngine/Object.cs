@@ -9,18 +9,14 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61 }
-
     public class Object
     {
         static int nextId;
         readonly int instanceId = ++nextId;
         internal bool destroyed;
         string _name;
-        public HideFlags hideFlags;
 
         public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => instanceId;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static bool operator ==(Object a, Object b)
@@ -40,7 +36,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Frames.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
         internal virtual void DestroyNow() { destroyed = true; }
 
         public static void DontDestroyOnLoad(Object target)
@@ -178,7 +173,6 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
         public bool active { get => activeInHierarchy; set => SetActive(value); }
         public bool activeInHierarchy => _activeSelf && !constructing && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic;
 
         public void SetActive(bool value)
         {
@@ -257,8 +251,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => live.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => live.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag) => live.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 
         /// <summary>Copies this object, its components and its children; the copy is built inactive.</summary>
@@ -370,7 +362,6 @@ namespace UnityEngine
             if (awoken) Frames.Send(this, "OnDestroy");
         }
 
-        public bool useGUILayout;
         public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Frames.StartCoroutine(this, routine);
@@ -385,7 +376,6 @@ namespace UnityEngine
             Frames.StartCoroutine(this, Frames.Invoker(this, methodName, time, repeatRate), "Invoke:" + methodName);
         public void CancelInvoke() => Frames.StopCoroutines(this, c => c.methodName != null && c.methodName.StartsWith("Invoke:"));
         public void CancelInvoke(string methodName) => Frames.StopCoroutines(this, c => c.methodName == "Invoke:" + methodName);
-        public bool IsInvoking(string methodName) => Frames.HasCoroutine(this, "Invoke:" + methodName);
     }
 
     public class ScriptableObject : Object

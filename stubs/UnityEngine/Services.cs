@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
     public enum ThreadPriority { Low, BelowNormal, Normal, High }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -27,13 +26,7 @@ namespace UnityEngine
             }
         }
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static string version => "1.0";
-        public static string identifier => "com.example.game";
-        public static int targetFrameRate = -1;
         public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static readonly List<string> openedURLs = new List<string>();
         public static bool quitRequested;
         public static void OpenURL(string url) { openedURLs.Add(url); }
@@ -42,19 +35,14 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => LogError(e);
         public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
     }
 
     /// <summary>Kept in PlayerPrefs.json in the save folder, written on each change.</summary>
@@ -81,13 +69,9 @@ namespace UnityEngine
         static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
     }
 
@@ -116,23 +100,16 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1080, height = 1920;
-        public static float dpi = 420;
-        public static int sleepTimeout;
         public static ScreenOrientation orientation = ScreenOrientation.Portrait;
-        public static Rect safeArea => new Rect(0, 0, width, height);
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public enum KeyCode { None, Escape = 27, Space = 32, Return = 13, Mouse0 = 323 }
 
     public struct Touch
     {
-        public int fingerId;
-        public Vector2 position, deltaPosition, rawPosition;
+        public Vector2 position, deltaPosition;
         public float deltaTime;
-        public int tapCount;
         public TouchPhase phase;
     }
 
@@ -143,15 +120,8 @@ namespace UnityEngine
         public static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
-        public static bool multiTouchEnabled = true;
-        public static Vector3 mousePosition;
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKey(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static float GetAxis(string axis) => 0f;
     }
 
     public class TextAsset : Object
@@ -167,12 +137,7 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        public static int NameToLayer(string name) => 0;
-        public static int GetMask(params string[] names) => 0;
     }
-
-    public static class Handheld { public static void Vibrate() { } }
-    public static class SystemInfo { public static string deviceUniqueIdentifier => "stand-in-device"; public static string deviceModel => "stand-in"; }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
@@ -205,10 +170,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; }
         public Scene(string name) { this.name = name; }
-        public bool isLoaded => name != null;
-        public int buildIndex => SceneManager.buildOrder.IndexOf(name);
-        public bool IsValid() => name != null;
-        public GameObject[] GetRootGameObjects() { string n = name; return GameObject.live.Where(g => g.transform.parent == null && g.scene.name == n).ToArray(); }
     }
 
     /// <summary>Scenes in the build are builders registered with AddToBuild: loading one destroys the
@@ -228,7 +189,6 @@ namespace UnityEngine.SceneManagement
 
         public static void AddToBuild(string name, Action build) { builds[name] = build; if (!buildOrder.Contains(name)) buildOrder.Add(name); }
         public static Scene GetActiveScene() => new Scene(active);
-        public static int sceneCount => 1;
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(int index) => LoadScene(buildOrder[index]);

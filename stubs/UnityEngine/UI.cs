@@ -12,9 +12,7 @@ namespace UnityEngine
         public Camera worldCamera;
         public RenderMode renderMode;
         public int sortingOrder;
-        public bool overrideSorting;
         public float planeDistance = 100f, scaleFactor = 1f;
-        public static void ForceUpdateCanvases() { }
     }
 
     public static class RectTransformUtility
@@ -38,18 +36,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-    }
 
     public class UnityEvent<T0>
     {
@@ -68,8 +56,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current => Object.FindObjectOfType<EventSystem>();
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject go) { currentSelectedGameObject = go; }
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;
     }
@@ -81,9 +67,9 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position, delta, pressPosition;
-        public int pointerId, clickCount;
+        public int pointerId;
         public InputButton button;
-        public GameObject pointerPress, pointerDrag;
+        public GameObject pointerPress;
     }
 
     public interface IEventSystemHandler { }
@@ -105,26 +91,20 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public Material material;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-        public void SetAllDirty() { }
     }
     public class MaskableGraphic : Graphic { public bool maskable = true; }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public Sprite sprite, overrideSprite;
+        public Sprite sprite;
         public Type type;
-        public FillMethod fillMethod;
-        public bool preserveAspect, fillClockwise = true;
+        public bool preserveAspect;
         float _fillAmount = 1f;
         public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-        public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
@@ -133,10 +113,7 @@ namespace UnityEngine.UI
     {
         public string text = "";
         public int fontSize = 14;
-        public TextAnchor alignment;
-        public bool resizeTextForBestFit;
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Selectable : UIBehaviour
     {
@@ -145,11 +122,7 @@ namespace UnityEngine.UI
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
@@ -165,7 +138,7 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue, maxValue = 1f;
         public bool wholeNumbers;
-        public RectTransform fillRect, handleRect;
+        public RectTransform fillRect;
         float _value;
         /// <summary>Clamped to min..max (rounded with wholeNumbers); listeners hear each change.</summary>
         public float value
@@ -174,26 +147,21 @@ namespace UnityEngine.UI
             set { float v = Clamp(value); if (v == _value) return; _value = v; onValueChanged.Invoke(v); }
         }
         float Clamp(float v) { v = Mathf.Clamp(v, minValue, maxValue); return wholeNumbers ? Mathf.Round(v) : v; }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
-        public void SetValueWithoutNotify(float v) { _value = Clamp(v); }
     }
 
     public class Scrollbar : Selectable { public float value, size; }
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content, viewport;
-        public Vector2 normalizedPosition, velocity;
-        public bool horizontal = true, vertical = true;
+        public RectTransform content;
+        public Vector2 normalizedPosition;
+        public bool vertical = true;
         public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
         public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode;
         public Vector2 referenceResolution = new Vector2(800, 600);
         public float matchWidthOrHeight, scaleFactor = 1f;
     }
@@ -207,5 +175,4 @@ namespace UnityEngine.UI
     public class VerticalLayoutGroup : LayoutGroup { }
     public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize; }
     public class ContentSizeFitter : UIBehaviour { }
-    public static class LayoutRebuilder { public static void ForceRebuildLayoutImmediate(RectTransform t) { } }
 }
