@@ -22,7 +22,6 @@ public class LTDescr
 
     /// <summary>Unique for this tween (never reused); pass it to LeanTween.cancel(int).</summary>
     public int uniqueId { get; }
-    public int id => uniqueId;
 
     internal readonly GameObject owner;       // cancel(GameObject) matches this
     internal readonly UnityEngine.Object target; // the tweened object; destroyed stops the tween

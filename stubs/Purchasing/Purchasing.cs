@@ -9,11 +9,11 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IStoreListener
     {
@@ -81,8 +81,6 @@ namespace UnityEngine.Purchasing
         readonly List<Product> list = new List<Product>();
 
         internal ProductCollection(IEnumerable<Product> products) { list.AddRange(products); }
-
-        public Product[] all { get { return list.ToArray(); } }
 
         public Product WithID(string id)
         {

@@ -7,14 +7,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+    public class Shader : Object { }
 
     public class Material : Object
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Shader shader;
-        public Vector2 mainTextureOffset;
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
@@ -28,7 +27,6 @@ namespace UnityEngine
         public Color GetColor(string property) => colors.TryGetValue(property, out Color c) ? c : Color.white;
         public void SetFloat(string property, float value) => floats[property] = value;
         public float GetFloat(string property) => floats.TryGetValue(property, out float f) ? f : 0f;
-        public void SetInt(string property, int value) => floats[property] = value;
     }
 
     public class Texture : Object
@@ -36,8 +34,8 @@ namespace UnityEngine
         public int width { get; protected set; }
         public int height { get; protected set; }
     }
-    public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureFormat { }
+    public enum RenderTextureFormat { Default = 7 }
 
     public class Texture2D : Texture
     {
@@ -49,7 +47,6 @@ namespace UnityEngine
         public RenderTexture readFrom;
         public void Apply() { applied = true; }
         public bool applied;
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public Color[] GetPixels(int x, int y, int w, int h)
         {
             var block = new Color[w * h];
@@ -65,7 +62,6 @@ namespace UnityEngine
         public int depth;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public bool Create() => true;
     }
 
     public class Sprite : Object
@@ -78,8 +74,6 @@ namespace UnityEngine
 
     public class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
-        public Color[] colors = new Color[0];
         public Bounds bounds;
     }
 
@@ -102,18 +96,12 @@ namespace UnityEngine
             set { _materials = new[] { value }; owned = true; }
         }
         bool owned;
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-        public int sortingOrder;
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-    public class LineRenderer : Renderer { public int positionCount; public float startWidth, endWidth; public void SetPosition(int i, Vector3 p) { } }
-    public class TrailRenderer : Renderer { public float time; public bool emitting = true; public void Clear() { } }
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+        public float fieldOfView = 60f, orthographicSize = 5f;
         public bool orthographic;
         public RenderTexture targetTexture;
         public Matrix4x4 projectionMatrix = Matrix4x4.identity;
@@ -143,26 +131,20 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point }
-    public class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; public LightType type; }
-
     public static class RenderSettings
     {
         public static bool fog;
         public static float fogDensity, fogStartDistance, fogEndDistance = 300f;
-        public static Color fogColor;
     }
 
     // Physics: bodies and colliders keep their state; the caller sends the trigger messages.
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse, VelocityChange }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
-        public float mass = 1f, drag, angularDrag = 0.05f;
-        public bool isKinematic, useGravity = true, detectCollisions = true;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public float mass = 1f;
+        public bool isKinematic, useGravity = true;
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
@@ -180,73 +162,44 @@ namespace UnityEngine
     {
         public bool enabled = true, isTrigger;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
-    public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
-    public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-    public class CapsuleCollider : Collider { public Vector3 center; public float radius = 0.5f, height = 2f; }
-    public class MeshCollider : Collider { public Mesh sharedMesh; public bool convex; }
+    public class BoxCollider : Collider { public Vector3 size = Vector3.one; }
+    public class SphereCollider : Collider { }
 
-    public struct JointLimits { public float min, max, bounciness; }
-    public struct JointSpring { public float spring, damper, targetPosition; }
-    public struct JointMotor { public float targetVelocity, force; public bool freeSpin; }
-    public class Joint : Component { public Rigidbody connectedBody; public Vector3 anchor, axis; public float breakForce = float.PositiveInfinity; }
+    public class Joint : Component { }
     public class HingeJoint : Joint
     {
-        public JointLimits limits; public JointSpring spring; public JointMotor motor;
-        public bool useLimits, useSpring;
-        public float angle, velocity;
+        public bool useLimits;
     }
 
     public class AudioClip : Object
     {
         public float length;
-        public int samples, frequency = 44100;
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, time, spatialBlend, panStereo;
-        public bool loop, mute, playOnAwake = true, ignoreListenerPause;
-        public int priority = 128;
+        public float volume = 1f, pitch = 1f, time;
+        public bool loop;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; time = 0; }
-        public void Play(ulong delay) => Play();
         public void Stop() { isPlaying = false; time = 0; }
         public void Pause() { isPlaying = false; }
         public void UnPause() { isPlaying = clip != null; }
     }
-    public class AudioListener : Behaviour { public static float volume = 1f; public static bool pause; }
 
-    public class AnimationClip : Object { public float length; }
-
-    /// <summary>Keeps its parameters and the last state asked for; the caller sends the animation events.</summary>
+    /// <summary>Keeps its parameters; the caller sends the animation events.</summary>
     public class Animator : Behaviour
     {
         public readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public readonly List<string> triggers = new List<string>();
-        public string lastPlayed;
-        public float speed = 1f;
-        public bool applyRootMotion;
         public void SetTrigger(string name) => triggers.Add(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) ? (float)v : 0f;
-        public void Play(string state, int layer = -1, float normalizedTime = 0f) => lastPlayed = state;
     }
 
-    public class Animation : Behaviour
-    {
-        public AnimationClip clip;
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public bool Play(string name) { isPlaying = true; return true; }
-        public void Stop() { isPlaying = false; }
-    }
-
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+    public enum ParticleSystemStopBehavior { StopEmitting }
 
     /// <summary>Keeps its settings and play state; simulates no particles.</summary>
     public class ParticleSystem : Component
@@ -261,7 +214,6 @@ namespace UnityEngine
         public void Play(bool withChildren) { isPlaying = true; isPaused = false; ForChildren(withChildren, p => p.Play(false)); }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { isPlaying = false; ForChildren(withChildren, p => p.Stop(false, behavior)); }
-        public void Pause(bool withChildren = true) { isPaused = true; isPlaying = false; }
         public void Clear(bool withChildren = true) { particleCount = 0; }
         void ForChildren(bool withChildren, Action<ParticleSystem> act)
         {
@@ -271,16 +223,13 @@ namespace UnityEngine
         public class MainModule
         {
             public MinMaxGradient startColor = new MinMaxGradient(Color.white);
-            public MinMaxCurve startSpeed = 5f, startSize = 1f, startLifetime = 5f, gravityModifier = 0f, startRotation = 0f;
-            public float duration = 5f, simulationSpeed = 1f;
-            public bool loop = true, playOnAwake = true;
+            public MinMaxCurve startSpeed = 5f, startLifetime = 5f, gravityModifier = 0f;
             public Transform customSimulationSpace;
         }
 
         public class EmissionModule
         {
-            public bool enabled = true;
-            public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
+            public MinMaxCurve rateOverTime = 10f;
             readonly List<Burst> bursts = new List<Burst>();
             public Burst GetBurst(int index) => index < bursts.Count ? bursts[index] : new Burst();
             public void SetBurst(int index, Burst burst) { while (bursts.Count <= index) bursts.Add(new Burst()); bursts[index] = burst; }
@@ -288,9 +237,7 @@ namespace UnityEngine
 
         public class ShapeModule
         {
-            public bool enabled = true;
-            public float radius = 1f, angle = 25f, arc = 360f;
-            public Vector3 scale = Vector3.one, position;
+            public float radius = 1f, angle = 25f;
         }
 
         public struct Burst
@@ -317,7 +264,6 @@ namespace UnityEngine
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
-    public class ParticleSystemRenderer : Renderer { }
 }
 
 namespace UnityEngine.Audio
@@ -328,7 +274,6 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
-        public AudioMixerGroup outputAudioMixerGroup;
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
         public AudioMixerGroup[] FindMatchingGroups(string path) => new[] { new AudioMixerGroup { name = path, audioMixer = this } };
@@ -337,23 +282,16 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine.Video
 {
-    public class VideoClip : Object { public double length; }
-
     /// <summary>Keeps its play state; plays nothing.</summary>
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
         public event EventHandler prepareCompleted, started;
-        public VideoClip clip;
-        public string url;
-        public bool isLooping, playOnAwake = true, isPrepared;
-        public double time;
+        public bool isPrepared;
         public RenderTexture targetTexture;
         public Texture texture => targetTexture;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; started?.Invoke(this); }
-        public void Pause() { isPlaying = false; }
-        public void Stop() { isPlaying = false; time = 0; }
         public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
     }
 }

@@ -107,29 +107,18 @@ namespace UnityEngine
             return result;
         }
 
-        internal static IEnumerator Invoker(MonoBehaviour target, string method, float delay, float repeat)
-        {
-            yield return new WaitForSeconds(delay);
-            while (true)
-            {
-                Send(target, method);
-                if (repeat < 0) yield break;
-                yield return new WaitForSeconds(repeat);
-            }
-        }
-
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
-            var c = new Coroutine(owner, routine, methodName);
+            var c = new Coroutine(owner, routine);
             coroutines.Add(c);
             c.Step();
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine c in coroutines.ToArray()) if (c.owner == owner && (match == null || match(c))) c.stopped = true;
+            foreach (Coroutine c in coroutines.ToArray()) if (c.owner == owner) c.stopped = true;
         }
 
         static void Resume(Func<Coroutine, bool> phase)
@@ -153,7 +142,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
     public class WaitForSeconds : YieldInstruction
     {
         internal float seconds;
@@ -172,24 +160,10 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting => Time.realtimeSinceStartup < until;
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public int priority;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }
@@ -198,20 +172,17 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly string methodName;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingFor;
         float waitUntil;
         internal bool stopped, done, atEndOfFrame;
         internal int steppedFrame = -1;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            this.owner = owner; this.methodName = methodName;
+            this.owner = owner;
             stack.Push(routine);
         }
-
-        internal bool Runs(IEnumerator routine) => stack.Contains(routine);
 
         internal bool Ready()
         {

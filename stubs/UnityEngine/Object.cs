@@ -59,15 +59,9 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, (position, rotation));
-        public static Object Instantiate(Object original) => Clone(original, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, (position, rotation));
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        static Object Clone(Object original, Transform parent, (Vector3, Quaternion)? pose)
+        static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -84,7 +78,6 @@ namespace UnityEngine
             foreach (var pair in map)
                 if (pair.Value is Component c && !(c is Transform)) CopyFields(pair.Key, c, map);
             if (parent != null) clone.transform.SetParent(parent, false);
-            if (pose.HasValue) { clone.transform.position = pose.Value.Item1; clone.transform.rotation = pose.Value.Item2; }
             clone.constructing = false;
             clone.transform.ForEachInHierarchy(t => t.gameObject.constructing = false);
             clone.UpdateActive();
@@ -154,7 +147,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; private set; }
-        internal string sceneName = SceneManagement.SceneManager.GetActiveScene().name;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
@@ -168,8 +160,6 @@ namespace UnityEngine
         }
 
 
-        public GameObject gameObject => this;
-        public SceneManagement.Scene scene => new SceneManagement.Scene(dontDestroyOnLoad ? "DontDestroyOnLoad" : sceneName);
         public bool activeSelf => _activeSelf;
         public bool active { get => activeInHierarchy; set => SetActive(value); }
         public bool activeInHierarchy => _activeSelf && !constructing && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -221,9 +211,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -244,10 +232,6 @@ namespace UnityEngine
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (Component c in components.ToArray()) if (c is MonoBehaviour mb) Frames.Send(mb, method, value == null ? null : new[] { value });
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            transform.ForEachInHierarchy(t => t.gameObject.SendMessage(method, value, options));
         }
 
         public static GameObject Find(string name) => live.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -290,25 +274,19 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { RequireReceiver }
 
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject != null ? gameObject.name : base.name; set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
         public bool CompareTag(string t) => gameObject.CompareTag(t);
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(method, value, options);
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.BroadcastMessage(method, value, options);
         internal override void DestroyNow()
         {
             if (destroyed) return;
@@ -353,33 +331,19 @@ namespace UnityEngine
         internal void Deactivate()
         {
             if (onEnabled) { onEnabled = false; Frames.Send(this, "OnDisable"); }
-            if (!gameObject.activeInHierarchy) Frames.StopCoroutines(this, null);
+            if (!gameObject.activeInHierarchy) Frames.StopCoroutines(this);
         }
 
         internal void SendDestroy()
         {
-            Frames.StopCoroutines(this, null);
+            Frames.StopCoroutines(this);
             if (awoken) Frames.Send(this, "OnDestroy");
         }
 
         public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Frames.StartCoroutine(this, routine);
-        public Coroutine StartCoroutine(string methodName) => Frames.StartCoroutine(this, (IEnumerator)Frames.Send(this, methodName), methodName);
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-        public void StopCoroutine(IEnumerator routine) => Frames.StopCoroutines(this, c => c.Runs(routine));
-        public void StopCoroutine(string methodName) => Frames.StopCoroutines(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => Frames.StopCoroutines(this, null);
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            Frames.StartCoroutine(this, Frames.Invoker(this, methodName, time, repeatRate), "Invoke:" + methodName);
-        public void CancelInvoke() => Frames.StopCoroutines(this, c => c.methodName != null && c.methodName.StartsWith("Invoke:"));
-        public void CancelInvoke(string methodName) => Frames.StopCoroutines(this, c => c.methodName == "Invoke:" + methodName);
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
+        public void StopAllCoroutines() => Frames.StopCoroutines(this);
     }
 }

@@ -4,13 +4,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-    public enum ThreadPriority { Low, BelowNormal, Normal, High }
+    public enum RuntimePlatform { IPhonePlayer, Android }
+    public enum ThreadPriority { Low, Normal }
 
     public static class Application
     {
@@ -36,13 +35,9 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => LogError(e);
-        public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
     }
 
     /// <summary>Kept in PlayerPrefs.json in the save folder, written on each change.</summary>
@@ -71,7 +66,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
     }
 
@@ -91,25 +85,19 @@ namespace UnityEngine
             }
             return null;
         }
-        public static Object Load(string path) => assets.TryGetValue(path, out Object o) ? o : null;
-        public static T[] LoadAll<T>(string path) where T : Object => assets.Where(a => a.Key.StartsWith(path)).Select(a => a.Value).OfType<T>().ToArray();
     }
-
-    public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
 
     public static class Screen
     {
         public static int width = 1080, height = 1920;
-        public static ScreenOrientation orientation = ScreenOrientation.Portrait;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None, Escape = 27, Space = 32, Return = 13, Mouse0 = 323 }
+    public enum TouchPhase { Began, Moved, Stationary }
+    public enum KeyCode { Escape = 27 }
 
     public struct Touch
     {
-        public Vector2 position, deltaPosition;
-        public float deltaTime;
+        public Vector2 position;
         public TouchPhase phase;
     }
 
@@ -121,13 +109,11 @@ namespace UnityEngine
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
-        public static bool GetKey(KeyCode key) => false;
     }
 
     public class TextAsset : Object
     {
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
         public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
     }
@@ -141,30 +127,14 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    public class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public class ContextMenu : Attribute { public ContextMenu(string name) { } }
     public class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type t2) { } }
-    public class DisallowMultipleComponent : Attribute { }
-    public class ExecuteInEditMode : Attribute { }
-    public class ExecuteAlways : Attribute { }
-    public class SelectionBaseAttribute : Attribute { }
-    public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-}
-
-namespace UnityEngine.Serialization
-{
-    public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -181,20 +151,16 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
         static readonly Dictionary<string, Action> builds = new Dictionary<string, Action>();
-        internal static readonly List<string> buildOrder = new List<string>();
         static readonly List<(string, AsyncOperation)> pending = new List<(string, AsyncOperation)>();
         static string active = "";
         /// <summary>Every scene the game asked for, loaded or refused.</summary>
         public static readonly List<string> requested = new List<string>();
 
-        public static void AddToBuild(string name, Action build) { builds[name] = build; if (!buildOrder.Contains(name)) buildOrder.Add(name); }
+        public static void AddToBuild(string name, Action build) { builds[name] = build; }
         public static Scene GetActiveScene() => new Scene(active);
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
-        public static void LoadScene(int index) => LoadScene(buildOrder[index]);
         public static void LoadScene(string name, LoadSceneMode mode) => LoadSceneAsync(name, mode);
-        public static AsyncOperation LoadSceneAsync(string name) => LoadSceneAsync(name, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int index) => LoadSceneAsync(buildOrder[index]);
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
         {
             requested.Add(name);
@@ -225,6 +191,6 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void Reset() { pending.Clear(); requested.Clear(); builds.Clear(); buildOrder.Clear(); active = ""; sceneLoaded = null; sceneUnloaded = null; }
+        internal static void Reset() { pending.Clear(); requested.Clear(); builds.Clear(); active = ""; sceneLoaded = null; sceneUnloaded = null; }
     }
 }

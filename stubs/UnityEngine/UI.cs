@@ -5,14 +5,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     public class Canvas : Behaviour
     {
         public Camera worldCamera;
         public RenderMode renderMode;
-        public int sortingOrder;
-        public float planeDistance = 100f, scaleFactor = 1f;
+        public float planeDistance = 100f;
     }
 
     public static class RectTransformUtility
@@ -30,21 +29,18 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public bool interactable = true;
     }
 }
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
     }
 }
@@ -53,34 +49,22 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
 
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current => Object.FindObjectOfType<EventSystem>();
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
-    }
+    public class EventSystem : UIBehaviour { }
 
-    public class BaseEventData { public BaseEventData(EventSystem eventSystem) { } public void Use() { } }
+    public class BaseEventData { public BaseEventData(EventSystem eventSystem) { } }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position, delta, pressPosition;
-        public int pointerId;
-        public InputButton button;
-        public GameObject pointerPress;
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -91,23 +75,18 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
-    public class MaskableGraphic : Graphic { public bool maskable = true; }
+    public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
-        public bool preserveAspect;
         float _fillAmount = 1f;
         public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
     }
 
-    public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
+    public class RawImage : MaskableGraphic { public Texture texture; }
 
     public class Text : MaskableGraphic
     {
@@ -118,8 +97,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
     }
 
     public class Button : Selectable { }
@@ -138,7 +115,6 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
         public float minValue, maxValue = 1f;
         public bool wholeNumbers;
-        public RectTransform fillRect;
         float _value;
         /// <summary>Clamped to min..max (rounded with wholeNumbers); listeners hear each change.</summary>
         public float value
@@ -149,13 +125,9 @@ namespace UnityEngine.UI
         float Clamp(float v) { v = Mathf.Clamp(v, minValue, maxValue); return wholeNumbers ? Mathf.Round(v) : v; }
     }
 
-    public class Scrollbar : Selectable { public float value, size; }
-
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
         public Vector2 normalizedPosition;
-        public bool vertical = true;
         public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
         public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
     }
@@ -163,16 +135,7 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         public Vector2 referenceResolution = new Vector2(800, 600);
-        public float matchWidthOrHeight, scaleFactor = 1f;
     }
 
-    public class Shadow : UIBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); }
-    public class Outline : Shadow { }
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class LayoutElement : UIBehaviour { public float minWidth, minHeight, preferredWidth, preferredHeight, flexibleWidth, flexibleHeight; }
-    public class LayoutGroup : UIBehaviour { public float spacing; }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize; }
-    public class ContentSizeFitter : UIBehaviour { }
+    public class Shadow : UIBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); }
 }

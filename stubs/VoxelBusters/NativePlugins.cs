@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eNotificationRepeatInterval { NONE, DAY }
+    public enum eNotificationRepeatInterval { NONE }
 
     public enum eShareResult { CLOSED }
 
