@@ -208,13 +208,11 @@ namespace UnityEngine
         public EmissionModule emission { get; } = new EmissionModule();
         public ShapeModule shape { get; } = new ShapeModule();
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
-        public int particleCount { get; private set; }
         public void Play() => Play(true);
-        public void Play(bool withChildren) { isPlaying = true; isPaused = false; ForChildren(withChildren, p => p.Play(false)); }
+        public void Play(bool withChildren) { isPlaying = true; ForChildren(withChildren, p => p.Play(false)); }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren, ParticleSystemStopBehavior behavior = ParticleSystemStopBehavior.StopEmitting) { isPlaying = false; ForChildren(withChildren, p => p.Stop(false, behavior)); }
-        public void Clear(bool withChildren = true) { particleCount = 0; }
+        public void Clear(bool withChildren = true) { }
         void ForChildren(bool withChildren, Action<ParticleSystem> act)
         {
             if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) if (p != this) act(p);
