@@ -9,6 +9,8 @@ public class CameraShake : MonoBehaviour
     private Vector3 shakeVec;
     
     private float shakeDamper = 1f;
+
+    private int damperTweenId = -1;
     
     private IEnumerator ShakeCameraUpdate()
     {
@@ -46,17 +48,22 @@ public class CameraShake : MonoBehaviour
 
     public void ShakeCam(float time)
     {
+        // A shake still running is restarted in place: its coroutine keeps the rest position it
+        // captured, and its damper tween gives way to the new one.
+        bool wasShaking = this.isShake;
         this.isShake = true;
         this.shakeDuration = time;
 
         this.shakeDamper = 1f;
+        LeanTween.cancel(damperTweenId);
         // The damper eases from 1 to 0 over the shake time, so the shake dies out.
-        LeanTween.value(gameObject, 1, 0, time).setEase(LeanTweenType.easeOutSine).setOnUpdate(
+        damperTweenId = LeanTween.value(gameObject, 1, 0, time).setEase(LeanTweenType.easeOutSine).setOnUpdate(
             (val) =>
             {
                 this.shakeDamper = val;
-            });
+            }).uniqueId;
         
-        StartCoroutine(ShakeCameraUpdate());
+        if (!wasShaking)
+            StartCoroutine(ShakeCameraUpdate());
     }
 }

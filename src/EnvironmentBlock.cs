@@ -82,8 +82,9 @@ public class EnvironmentBlock : MonoBehaviour,IResetToDefaults
     public void Initialize(bool fadeIn=false,float fadeInTime = 0.5f,float blkWidth = 1.5f,bool isAlphabetBlock = false)
     {
         // Only the bounds width changes; height and depth keep their prefab values, so Size
-        // computed in Awake does not reflect the new width.
-        BoundsGO.transform.localScale = new Vector3(blkWidth, BoundsGO.transform.localScale.y, BoundsGO.transform.localScale.z);
+        // computed in Awake does not reflect the new width. A normal platform has no bounds.
+        if (BoundsGO != null)
+            BoundsGO.transform.localScale = new Vector3(blkWidth, BoundsGO.transform.localScale.y, BoundsGO.transform.localScale.z);
         isInit = true;
         SetEnvColor();
         // A block carries either normal pickups or a single letter, never both.
@@ -186,9 +187,9 @@ public class EnvironmentBlock : MonoBehaviour,IResetToDefaults
             {
                 // sharedMaterial is tinted, so every object using that material flashes too.
                 var mat = meshRends[i].sharedMaterial;
-                var defCol = mat.GetColor("_LightTint");
+                var defCol = VELTEREL_Utilities.hexToColor(VELTEREL_WB_Singleton<GameManager>.Instance.CurrentEnvColor.TintColor);
                 // Flash is two 0.25 second tweens: toward the given colour, then back to the
-                // colour read before starting.
+                // environment tint SetEnvColor gave it.
                 LeanTween.value(gameObject, 0, 1, 0.25f)
                     .setOnUpdate((float val) => 
                     {

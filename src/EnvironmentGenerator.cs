@@ -478,8 +478,8 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 	/// </summary>
 	GameObject DecideAndGenerateNextBlock ()
 	{
+		GameObject obj = null;
 		if (_envBlockQ.Count < maxBlocksInQ) {
-			GameObject obj = null;
 			blkCounter++;
 			totalBlkCounter++;
 			lastAlphabetShownBlkInterval++;
@@ -552,7 +552,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 			}
 		}
 
-		return null;
+		return obj;
 	}
 
 	private GameObject GetCurrentSkinnedBlock (PlatformType pt)

@@ -27,8 +27,9 @@ public class Fragments : MonoBehaviour
     [ContextMenu("AlignChildren")]
     public void GeneratePoints()
     {
-        // GetComponentsInChildren includes this transform itself, so the loop skips it.
-        fragments = GetComponentsInChildren<Transform>();
+        // GetComponentsInChildren includes this transform itself, so it is left out of the
+        // fragments.
+        fragments = System.Array.FindAll(GetComponentsInChildren<Transform>(), t => t != transform);
         for (int i = 0; i < fragments.Length; i++)
         {
             if (fragments[i] == transform)

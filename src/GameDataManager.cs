@@ -217,10 +217,10 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     }
 
     if (sdata.playerGloveData != null) {
-      // Unlike the character selection, the saved glove selection is taken as is, without checking
-      // it against the current glove IDs.
-      _playerGloveData.CurrSelected = sdata.playerGloveData.CurrSelected;
+      // Like the character selection, a saved glove that is no longer listed falls back to the
+      // first listed glove, which InitGlovesData always unlocks.
       List<string> allGloveIDS = VELTEREL_WB_Singleton<CharacterDataManager>.Instance.GetAllGloveIDS ();
+      _playerGloveData.CurrSelected = allGloveIDS.Contains (sdata.playerGloveData.CurrSelected) ? sdata.playerGloveData.CurrSelected : allGloveIDS [0];
       for (int i = 0; i < allGloveIDS.Count; i++) {
         if (sdata.playerGloveData.UnlockDict.ContainsKey (allGloveIDS [i])) {
           _playerGloveData.UnlockDict [allGloveIDS [i]] = sdata.playerGloveData.UnlockDict [allGloveIDS [i]];

@@ -397,8 +397,8 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
 
     /// <summary>
     /// The end-of-run bonus is based on the cash collected this session. The player-level
-    /// percentage scales it, and the money-glove value is added as value / 100 before truncating to
-    /// int. For example, 200 cash at 6% with no glove gives (int)12.0 = 12.
+    /// percentage and the money-glove percentage both scale it before truncating to int. For
+    /// example, 200 cash at 6% with no glove gives (int)12.0 = 12; a 20% glove makes it 52.
     /// </summary>
     public void EndGame()
     {
@@ -421,7 +421,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
             gloveValue = gloveData._SpecialAttrPercVal;
         }
 
-        int bonusCurrency = (int)((sessCurrencyCollected * (GetBonusPercentForPlayerLevel(GetCurrentPlayerLevel()) / 100f)) + (((float)gloveValue) / 100));
+        int bonusCurrency = (int)((sessCurrencyCollected * (GetBonusPercentForPlayerLevel(GetCurrentPlayerLevel()) / 100f)) + (sessCurrencyCollected * (((float)gloveValue) / 100)));
         GiveVirtualCurrency(CurrencyType.Cash, bonusCurrency);
 
         GameStatistics.Instance.LogIncreasingStat("STAT_DIAMONDS_COLLECTED", GetSessionCurrency(CurrencyType.Gems));
@@ -818,13 +818,14 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
 
         GameDataManager.Instance.SetPickUpWordsData(pickupData);
 
-        pickupWordStatusUI = ObjectPool.Instance.GetItemFromPool(GameTags.UI, "UI_PickupWordStatusDuringGame");
-        // The status UI is returned after 1.25 s of real time. Time is ignored so it still goes
+        GameObject statusUI = pickupWordStatusUI = ObjectPool.Instance.GetItemFromPool(GameTags.UI, "UI_PickupWordStatusDuringGame");
+        // Each status UI is returned after 1.25 s of real time. Time is ignored so it still goes
         // away while the game is frozen or slowed.
         LeanTween.value(gameObject, 0, 1, 1.25f).setOnComplete(() =>
         {
-            ObjectPool.Instance.ReturnItemToPool(pickupWordStatusUI);
-            pickupWordStatusUI = null;
+            ObjectPool.Instance.ReturnItemToPool(statusUI);
+            if (pickupWordStatusUI == statusUI)
+                pickupWordStatusUI = null;
         }).setIgnoreTimeScale(true);
     }
 

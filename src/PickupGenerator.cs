@@ -96,7 +96,6 @@ public class PickupGenerator : MonoBehaviour
         {
             GameObject pup = GetPickupObjFor(pickupType);
             Pickup pupscript = pup.GetComponent<Pickup>();
-            pupscript.Initialize(pickupType, pickupAmtValues[pickupAmt]);
             int mul = (i + 1) / 2;
             float zPos = dir * mul * distanceBetweenPickups;
             if (n % 2 == 0)
@@ -106,6 +105,8 @@ public class PickupGenerator : MonoBehaviour
 
             pup.transform.SetParent(transform);
             pup.transform.localPosition = new Vector3(0, 0, zPos);
+            // Initialized once placed, so its start height is this spot, not where it was pooled.
+            pupscript.Initialize(pickupType, pickupAmtValues[pickupAmt]);
             pickupList.Add(pup);
             dir *= -1;
             yield return null;

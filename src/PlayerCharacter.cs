@@ -176,8 +176,8 @@ public class PlayerCharacter : MonoBehaviour, IResetToDefaults {
 	}
 
 	/// <summary>
-	/// Pooled gloves and jetpack go back, but the fields are kept, so a later load returns them
-	/// again.
+	/// Pooled gloves and jetpack go back and the fields are cleared, so a later load does not
+	/// return them again once someone else holds them.
 	/// </summary>
 	public void ResetToDefaults()
 	{
@@ -191,6 +191,8 @@ public class PlayerCharacter : MonoBehaviour, IResetToDefaults {
 
 		if (jetPack != null)
 			VELTEREL_WB_Singleton<ObjectPool>.Instance.ReturnItemToPool(jetPack);
+
+		gloveL = gloveR = jetPack = null;
 	}
 
 }

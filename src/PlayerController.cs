@@ -254,8 +254,8 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 				num2 = 0f;
 			}
 			// Forward step for this frame. Any active boost is added on top, so a boost keeps the
-			// run going after the force curve gives out.
-			float num3 = VELTEREL_WB_Singleton<GameManager>.Instance.GetForceMoveCurve(num2) * 0.45f * num + boostZMove;
+			// run going after the force curve gives out; both scale with the frame time.
+			float num3 = VELTEREL_WB_Singleton<GameManager>.Instance.GetForceMoveCurve(num2) * 0.45f * num + boostZMove * num;
 			localPosition.z += num3;
 			// X is only clamped and written while canMove is set, so steering has no effect before
 			// the start or after the end.

@@ -80,7 +80,6 @@ public class VELTEREL_DR_ObjectivesManager : VELTEREL_WB_Singleton<VELTEREL_DR_O
 						// keeps the saved progress.
 						VELTEREL_DR_ObjectiveTarget tarOrig = objectivesDict[obj.id].targets.FirstOrDefault(p=>p.id == tars[i].id);
 						if (tarOrig != null) {
-							tarOrig.target = tars[i].target;
 							tarOrig.curr = tars[i].curr;
 							tarOrig.status = tars[i].status;
 						}

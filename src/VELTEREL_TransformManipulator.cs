@@ -60,6 +60,7 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
     float _speedTimeFactor = 3f;
     float _moveAmtFactor = 4f;
     float halfBackRotateWait = 0.2f;
+    float _defRotAngle;
     /// <summary>
     /// Default pose and Rigidbody flags are captured once here, so the inspector pose at load time
     /// is what OnDisable restores.
@@ -67,6 +68,7 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
     private void Awake() {
         _defPos = transform.localPosition;
         _defRot = transform.localRotation;
+        _defRotAngle = _rotAngle;
         // If several trigger BoxColliders exist, the last one found wins.
         foreach (BoxCollider col in GetComponents<BoxCollider>()) {
             if (col.isTrigger) {
@@ -91,6 +93,8 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
             rb.isKinematic = true;
         transform.localPosition = _defPos;
         transform.localRotation = _defRot;
+        // HalfAndBack flips the angle's sign each half-turn; a reused object starts as set.
+        _rotAngle = _defRotAngle;
         if (_TriggerCollider != null)
             _TriggerCollider.enabled = true;
         _isTriggerred = false;

@@ -68,8 +68,9 @@ public class VELTEREL_Utilities
     public static List<T> GetRandomUniqueValues<T>(int minRange, int maxRange, List<T> valuesPool)
     {
         // maxRange is the number of values returned. It yields null when that exceeds the pool
-        // size. minRange is the lowest pool index that can be picked. valuesPool is reordered.
-        if (maxRange <= valuesPool.Count)
+        // size less minRange. minRange is the lowest pool index that can be picked. valuesPool is
+        // reordered.
+        if (maxRange <= valuesPool.Count - minRange)
         {
             List<T> returnValue = new List<T>();
             

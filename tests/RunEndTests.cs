@@ -147,6 +147,33 @@ public class RunEndTests
         Assert.Equal(15, gm.GetSessionCurrency(CurrencyType.Cash));
     }
 
+    [Fact]
+    public void ASecondShakeWhileTheCameraShakesStillSettlesItWhereItRested()
+    {
+        TestWorld.Reset();
+        var shake = new GameObject("Main Camera").AddComponent<CameraShake>();
+        shake.ShakeCam(0.5f);
+        Frames.Run(3);
+        Assert.NotEqual(0f, shake.transform.localPosition.x, 2);
+        shake.ShakeCam(0.5f);
+        Frames.RunSeconds(1f);
+        Assert.Equal(0f, shake.transform.localPosition.x, 2);
+    }
+
+    [Fact]
+    public void GemFragmentsAlignedInTheEditorAreTheChildrenOnly()
+    {
+        BootToMainLevel();
+        var go = new GameObject("GemFragments");
+        for (int i = 0; i < 3; i++) Child(go, "Fragment" + i, typeof(MeshRenderer), typeof(Rigidbody));
+        var fragments = go.AddComponent<Fragments>();
+        fragments.GeneratePoints();
+        fragments.Initialize();
+        Assert.All(go.GetComponentsInChildren<Rigidbody>(), rb => Assert.False(rb.isKinematic));
+        Frames.RunSeconds(2.2f);
+        Assert.False(go.activeSelf); // every fragment flew off
+    }
+
     // ---------- J10 Pickups ----------
 
     [Fact]
@@ -173,6 +200,7 @@ public class RunEndTests
         Assert.Equal('O', gm.GetCurrentCharacterToBePickedUp());
         Assert.Equal(new List<int> { 0 }, gm.sessionPickupLetterIndices);
         Assert.NotNull(Active<UIPickupWordProcessorBasic>());
+        Pickup(GameTags.Alphabet, "O", PickupType.Alphabet, 1).SendMessage("OnTriggerEnter", PlayerCollider(gm));
         Frames.RunSeconds(1.4f);
         Assert.Null(Active<UIPickupWordProcessorBasic>());
         Assert.False(letter.activeSelf);
@@ -195,6 +223,31 @@ public class RunEndTests
         var pwd = GameDataManager.Instance.GetPickupWordsData();
         Assert.Equal(4, pwd.lastPickedLetterIndex);
         Assert.Equal(0, pwd.lastCompletedWordIndex);
+    }
+
+    [Fact]
+    public void GeneratedPickupsFloatWhereTheyArePlacedNotWhereThePoolLeftThem()
+    {
+        var gm = MainLevel.Load(more: list => P(list, "DiamondPickup", GameTags.Pickup, typeof(Pickup)));
+        GameObject used = ObjectPool.Instance.GetItemFromPool(GameTags.Pickup, "DiamondPickup");
+        used.transform.localPosition = new Vector3(0f, 3f, 0f);
+        ObjectPool.Instance.ReturnItemToPool(used);
+        var colBlock = new GameObject("ColorBlock", typeof(MeshRenderer)).AddComponent<ColorBlock>();
+        colBlock.IsPrimaryBlock = true;
+        var generatorGO = new GameObject("Pickups");
+        generatorGO.SetActive(false);
+        generatorGO.transform.SetParent(ObjectPool.Instance.GetItemFromPool(GameTags.EnvBlock, "Obs_Blk_1").transform);
+        var generator = generatorGO.AddComponent<PickupGenerator>();
+        generator.pickupType = PickupType.Gem;
+        generator.minCount = generator.maxCount = 1;
+        generator.spawnProbability = 100;
+        generator.colBlock = colBlock;
+        generatorGO.SetActive(true);
+
+        generator.GeneratePickups();
+        Frames.Run(5);
+        Assert.Same(generatorGO.transform, used.transform.parent);
+        Assert.InRange(used.transform.localPosition.y, -0.05f, 0.05f);
     }
 
     // ---------- J11 Scoring ----------
@@ -338,12 +391,14 @@ public class RunEndTests
     [InlineData(499, 0)]
     [InlineData(500, 3)]
     [InlineData(1230, 6)]
-    public void BonusCashByPlayerLevel(int highscore, int bonusOn100)
+    [InlineData(1230, 26, "Glove_Money")] // its 20% on top
+    public void BonusCashByPlayerLevel(int highscore, int bonusOn100, string glove = null)
     {
         var gm = BootToMainLevel();
         GameDataManager.Instance.SetHighscore(highscore);
         Punch(gm);
         Pickup(GameTags.Pickup, "GemPickup", PickupType.Cash, 100).SendMessage("OnTriggerEnter", PlayerCollider(gm));
+        if (glove != null) GameDataManager.Instance.SetCurrentSelectedGlove(glove);
         int cash = gm.GetCurrencyBalance(CurrencyType.Cash);
         gm.EndGame();
         Assert.Equal(cash + bonusOn100, gm.GetCurrencyBalance(CurrencyType.Cash));

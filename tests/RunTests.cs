@@ -113,6 +113,21 @@ public class RunTests
     }
 
     [Fact]
+    public void ACharacterBackInThePoolLeavesItsGlovesAndJetPackToWhoeverTakesThemNext()
+    {
+        GameManager game = MainLevel.Load();
+        var character = game.LocalPlayer.GetComponentInChildren<PlayerCharacter>();
+        ObjectPool.Instance.ReturnItemToPool(character.gameObject);
+        GameObject glove = ObjectPool.Instance.GetItemFromPool(Tags.GameTags.Player, GameDataManager.Instance.GetCurrentSelectedGlove());
+        GameObject jetPack = ObjectPool.Instance.GetItemFromPool(Tags.GameTags.Misc, "JetPack");
+
+        character.Init();
+        Assert.True(glove.activeSelf && jetPack.activeSelf);
+        Assert.NotEqual(glove.transform.parent, character.leftGloveTransform);
+        Assert.NotEqual(jetPack.transform.parent, character.jetPackHolder);
+    }
+
+    [Fact]
     public void MeterRatingFollowsDistanceFromCentreAndCountsPerfects()
     {
         GameManager game = MainLevel.Load();
@@ -160,6 +175,28 @@ public class RunTests
         int blocks = 0;
         Assert.True(Frames.RunUntil(() => { blocks = game.isGameInProgress ? gen.TotalBlkCount : blocks; return !game.isGameInProgress; }, 1200));
         Assert.Equal(blocks - letterAt, PlayerPrefs.GetInt("LastAlphabetBlkInterval", -1));
+    }
+
+    [Fact]
+    public void APlatformWithoutBoundsTakesTheEnvironmentColourOnInitialize()
+    {
+        GameManager game = MainLevel.Load();
+        game.CurrentEnvColor = new EnvironmentColor("FFFFFF", "102030", "405060");
+        var go = new GameObject("Platform", typeof(MeshRenderer));
+        go.SetActive(false);
+        go.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        var block = go.AddComponent<EnvironmentBlock>();
+        go.SetActive(true);
+        block.Initialize();
+        Assert.Equal(VELTEREL_Utilities.hexToColor(game.CurrentEnvColor.TintColor), go.GetComponent<MeshRenderer>().material.GetColor("_LightTint"));
+    }
+
+    [Fact]
+    public void RandomUniqueValuesNeverRepeatAPickFromAboveTheMinimum()
+    {
+        var values = new List<string> { "a", "b", "c" };
+        Assert.Null(VELTEREL_Utilities.GetRandomUniqueValues(1, 3, values));
+        Assert.Equal(new[] { "b", "c" }, VELTEREL_Utilities.GetRandomUniqueValues(1, 2, values).OrderBy(v => v));
     }
 
     [Fact]
