@@ -66,6 +66,8 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
     #region UserView
     public void ShowBannerAd()
     {
+        // A banner still shown is destroyed before the new one takes its place.
+        HideBannerAd();
         string adUnityID = string.Empty; 
         bannerView = new BannerView(adUnityID, AdSize.Banner, AdPosition.Bottom);
         AdRequest request = new AdRequest.Builder().Build();
@@ -125,6 +127,9 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
     {
         if(IsInterstitialAvailable())
         {
+            // The shown ad is destroyed once it closes.
+            InterstitialAd shown = interstitial;
+            shown.OnAdClosed += (sender, args) => shown.Destroy();
             interstitial.Show();
             // Cleared after Show so the same ad is never shown twice; CacheInterstitial must run
             // again first.

@@ -29,6 +29,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     private bool isPlayingMusic;
     private Coroutine playlistCoroutine;
     private AudioSource playListSource;
+    private int playListFadeId = -1;
 
     private bool didTouchUI;
     private const float musicSourceVolume = 0.75f;
@@ -70,11 +71,12 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
     private void InitSoundVolumes()
     {
-        // Saved values are mixer decibels; 0 is full level and -80 is treated as silent.
+        // Saved values are mixer decibels; 0 is full level and -80 is treated as silent. The
+        // settings sliders' minimum of -40 stands for silence.
         float musicVolume = PlayerPrefs.GetFloat("MusicVolume", 0f);
         float sfxVolume = PlayerPrefs.GetFloat("SFXVolume", 0f);
-        masterMixer.SetFloat("musicVol", musicVolume);
-        masterMixer.SetFloat("sfxVol", sfxVolume);
+        masterMixer.SetFloat("musicVol", musicVolume == -40f ? -80f : musicVolume);
+        masterMixer.SetFloat("sfxVol", sfxVolume == -40f ? -80f : sfxVolume);
 
         int muteOn = PlayerPrefs.GetInt("MuteToggle", 0);
         // Mute is stored as an int; only 1 mutes, any other value leaves master at 0 dB.
@@ -187,7 +189,8 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
     public void SetMusicVolume(float percent)
     {
         // Scales the current volume, so repeated calls compound: 0.5 twice turns 0.75 into 0.1875.
-        playListSource.volume = percent * playListSource.volume;
+        if (playListSource != null)
+            playListSource.volume = percent * playListSource.volume;
     }
 
     public void StopAudioSource(AudioSource s, float fadeDuration = .5f)
@@ -342,8 +345,11 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
 
         if (playListSource != null)
         {
-            LeanTween.value(this.gameObject, (float val) => { playListSource.volume = val; }, playListSource.volume, 0f, fadeOutDuration)
-                .setOnComplete(() => { playListSource.Stop(); ReturnSourceToPool(playListSource); playListSource = null; callback(); });
+            // A fade still running from an earlier stop is replaced, so only the latest caller is
+            // called back.
+            LeanTween.cancel(playListFadeId);
+            playListFadeId = LeanTween.value(this.gameObject, (float val) => { playListSource.volume = val; }, playListSource.volume, 0f, fadeOutDuration)
+                .setOnComplete(() => { playListSource.Stop(); ReturnSourceToPool(playListSource); playListSource = null; callback(); }).uniqueId;
         }
         else
         {
@@ -381,8 +387,8 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
                 RandomizePlaylist(clips);
             }
 
-            // With loop false no clip is ever played and the coroutine ends at once.
-            while (loop)
+            // With loop false the list is played once.
+            do
             {
                 for (int i = 0; i < clips.Count; ++i)
                 {
@@ -394,7 +400,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
                         yield return new WaitForSeconds(1f);
                     }
                 }
-            }
+            } while (loop);
         }
         yield return null;
     }

@@ -215,6 +215,7 @@ public class UICollectPopUp : MonoBehaviour {
         #endregion
         NPBinding.UI.SetPopoverPointAtLastTouchPosition();
         NPBinding.Sharing.ShowView(_shareSheet, (_result) => {
+            Destroy(tempTex);
         }); 
     }
 }

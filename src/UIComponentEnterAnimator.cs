@@ -72,6 +72,14 @@ public class UIComponentEnterAnimator : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Tweens still running are dropped, so they do not fight the next entry or complete twice.
+    /// </summary>
+    void OnDisable()
+    {
+        LeanTween.cancel(gameObject);
+    }
+
     void Start()
     {
         rt = (RectTransform)transform;

@@ -119,7 +119,9 @@ public class UIGameOver : MonoBehaviour {
         ShareObject.SetActive(true);
 
         // Renders every camera once into a fresh texture to produce a still preview for the share
-        // button.
+        // button; the preview of the last game over is let go first.
+        if (SSImg.texture is RenderTexture)
+            Destroy(SSImg.texture);
         RenderTexture previewRT = new RenderTexture(Screen.width, Screen.height, 24);
         foreach (Camera cam in Camera.allCameras)
         {
@@ -198,7 +200,7 @@ public class UIGameOver : MonoBehaviour {
 
             // show popover controller
             NPBinding.UI.SetPopoverPointAtLastTouchPosition ();
-            NPBinding.Sharing.ShowView (_iosShareSheet, (eShareResult _result) => {});
+            NPBinding.Sharing.ShowView (_iosShareSheet, (eShareResult _result) => { Destroy(texture); });
         }    
     }        
 }

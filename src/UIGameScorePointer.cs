@@ -59,7 +59,9 @@ public class UIGameScorePointer : MonoBehaviour {
             cam.targetTexture = null;
         }
 
-        // Replaces the shared texture that the game-over share reads from.
+        // Replaces the shared texture that the game-over share reads from; the old one is let go.
+        if (VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT != null)
+            Destroy(VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT);
         VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT = rt;
 
         yield return null;

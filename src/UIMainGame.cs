@@ -59,9 +59,10 @@ public class UIMainGame : MonoBehaviour, IResetToDefaults {
     }
 
     void PlayerController_onBoostStatus(bool status) {
+        // A fade still running is dropped, so fast toggles do not overlap.
+        LeanTween.cancel(SpeedFXCG.gameObject);
         if(status) {
-            // Fade in quickly and fade out slowly; both tweens target the same CanvasGroup without
-            // cancelling, so fast toggles can overlap.
+            // Fade in quickly and fade out slowly.
             LeanTween.alphaCanvas(SpeedFXCG, 1f, 0.3f);
         } else {
             LeanTween.alphaCanvas(SpeedFXCG, 0f, 1.0f);

@@ -64,8 +64,8 @@ public class UISettings : MonoBehaviour
 
         musicControl.value = musicVol;
         soundEffectControl.value = sfxVol;
-        masterMixer.SetFloat("musicVol", musicVol);
-        masterMixer.SetFloat("sfxVol", sfxVol);
+        SetMusicVolume(musicVol);
+        SetSoundEffectsVolume(sfxVol);
 
         int muteState = PlayerPrefs.GetInt("MuteToggle", 0);
         muteToggle.isOn = muteState == 1 ? true : false;

@@ -29,6 +29,7 @@ public class UIWatchRewardedVideo : MonoBehaviour
             .setOnComplete(
                 () =>
                 {
+                    this.isClosed = true;
                     this.onCompleteCallback(false);
                 });
     }
@@ -37,6 +38,7 @@ public class UIWatchRewardedVideo : MonoBehaviour
     {
         if (!this.isClosed)
         {
+            this.isClosed = true;
             // Stops the countdown so the timeout cannot fire while the ad is showing.
             LeanTween.cancel(gameObject);
             VELTEREL_WB_Singleton<VELTEREL_AdManager>.Instance.ShowRewardedVideo((isSuccess) =>
@@ -55,7 +57,8 @@ public class UIWatchRewardedVideo : MonoBehaviour
 
     public void Skip()
     {
-        // isClosed makes Skip fire the callback at most once per Initialize.
+        // isClosed makes the callback fire at most once per Initialize, whether by watching,
+        // skipping or the timeout.
         if (!this.isClosed)
         {
             this.isClosed = true;

@@ -105,7 +105,11 @@ public class VELTEREL_AdManager : VELTEREL_WB_Singleton<VELTEREL_AdManager>, IIn
 	{
 		if (AdColonyManager.Instance.IsRewardedVideoAvailable()) {
 			AdColonyManager.Instance.ShowRewardedVideo(onCompleteCallback);
-		} 
+		} else {
+			// No video is ready: the caller hears of it at once and one is cached for later.
+			onCompleteCallback(false);
+			CacheRewardedVideo();
+		}
 	}
 
 	public void ShowBannerAd ()

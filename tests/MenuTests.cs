@@ -304,6 +304,20 @@ public class MenuTests
         Frames.RunSeconds(0.5f);
         Assert.True(stopped);
         Assert.False(audio.IsMusicPlaying());
+
+        // A list not looped plays once; a list asked for while the last one fades replaces it, and
+        // once stopped nothing of either plays on.
+        audio.PlayPlayList(new List<AudioClip> { new AudioClip { name = "Once" } }, 0.75f, false);
+        Frames.Run(2);
+        Assert.True(audio.IsMusicPlaying());
+        audio.PlayPlayList(new List<AudioClip> { new AudioClip { name = "First" } });
+        audio.PlayPlayList(new List<AudioClip> { new AudioClip { name = "Second" } });
+        Frames.RunSeconds(0.5f);
+        Assert.Equal(new[] { "Second" }, audio.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip.name != "UIClick" && !s.clip.name.StartsWith("Loop")).Select(s => s.clip.name));
+        audio.StopMusic(() => { });
+        Frames.RunSeconds(2.5f);
+        Assert.False(audio.IsMusicPlaying());
+        Assert.DoesNotContain(audio.GetComponents<AudioSource>(), s => s.isPlaying && (s.clip.name == "First" || s.clip.name == "Second"));
     }
 
     // ---------- J20 Menus ----------

@@ -170,6 +170,19 @@ public class ServiceTests
     }
 
     [Fact]
+    public void J22_AVideoOfferAnswersOnceWhenWatchedThenSkipped()
+    {
+        Boot();
+        var offer = Ui<UIWatchRewardedVideo>(Fill);
+        var answers = new List<bool>();
+        offer.Initialize(10, answers.Add);
+        offer.WatchAd();
+        offer.Skip();
+        Frames.RunSeconds(7f);
+        Assert.Equal(new[] { true }, answers);
+    }
+
+    [Fact]
     public void J22_DoubleCollectPaysTheDoubleThroughTheRewardedVideo()
     {
         Boot();

@@ -80,6 +80,10 @@ namespace GoogleMobileAds.Api
         {
             Fill();
         }
+
+        public void Destroy()
+        {
+        }
     }
 
     public class RewardBasedVideoAd : LoadableAd
