@@ -32,11 +32,6 @@ public class Fragments : MonoBehaviour
         fragments = System.Array.FindAll(GetComponentsInChildren<Transform>(), t => t != transform);
         for (int i = 0; i < fragments.Length; i++)
         {
-            if (fragments[i] == transform)
-            {
-                continue;
-            }
-
             // Puts each child at a random point on a sphere of radius 0.25 around the parent.
             Vector3 vector = Random.onUnitSphere * 0.25f;
             fragments[i].localPosition = vector;
