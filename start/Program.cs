@@ -40,7 +40,7 @@ public static class SplashScene
         splash.fadeCG = new GameObject("Fade").AddComponent<CanvasGroup>();
         splash.LoadingBarSlider = new GameObject("LoadingBar").AddComponent<Slider>();
 
-        var parent = new GameObject("SingletonsParent") { tag = Tags.TagValues[2] };
+        var parent = new GameObject("SingletonsParent") { tag = Tags.GetTagFor(Tags.GameTags.PersistenObject) };
         parent.SetActive(false);
         parent.AddComponent<PersistentObject>();
         splash.SingletonsParent = parent;

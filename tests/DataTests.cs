@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Save and load, item catalog, wallet and statistics (J2 to J5).</summary>
+/// <summary>Save and load, item catalog, wallet and statistics.</summary>
 public class DataTests
 {
     static string SaveFile => Application.persistentDataPath + "/MPData.MPS";

@@ -6,7 +6,7 @@ using Xunit;
 using static MainLevel;
 using static TestWorld;
 
-/// <summary>J15 upgrades, J16 offline earnings, J17 objectives.</summary>
+/// <summary>Upgrades, offline earnings, objectives.</summary>
 public class EconomyTests
 {
     static GameManager Game => VELTEREL_WB_Singleton<GameManager>.Instance;
@@ -18,7 +18,7 @@ public class EconomyTests
         else Game.GiveVirtualCurrency(type, amount - balance);
     }
 
-    // ---------- J15 Upgrades ----------
+    // ---------- Upgrades ----------
 
     /// <summary>An upgrade card of the HUD: title, cost, button, its image and the highlight.</summary>
     static UIUpgradeTab UpgradeTab(UpgradeType type)
@@ -97,7 +97,7 @@ public class EconomyTests
         Assert.Equal(cost, Game.GetNextLevelUpgradeCost(level));
     }
 
-    // ---------- J17 Objectives ----------
+    // ---------- Objectives ----------
 
     /// <summary>The objectives menu and its row, as the pool holds them.</summary>
     static void ObjectivePrefabs(List<GameObject> prefabs)
@@ -182,7 +182,7 @@ public class EconomyTests
         Assert.False(objectives.IsRewardAvaialable());
     }
 
-    // ---------- J16 Offline earnings ----------
+    // ---------- Offline earnings ----------
 
     /// <summary>The offline gems menu and the toast, as the pool holds them.</summary>
     static void OfflinePrefabs(List<GameObject> prefabs)

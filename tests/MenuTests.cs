@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestWorld;
 
-/// <summary>The shop (J18), settings and audio (J19) and the menus (J20), from their buttons.</summary>
+/// <summary>The shop, settings and audio and the menus, from their buttons.</summary>
 public class MenuTests
 {
     // ---------- builders ----------
@@ -93,7 +93,7 @@ public class MenuTests
 
     static string Toast() => UnityEngine.Object.FindObjectsOfType<UIInfoNotification>().Select(n => n.infoText.text).LastOrDefault();
 
-    // ---------- J18 Shop ----------
+    // ---------- Shop ----------
 
     [Fact]
     public void Shop_OpensFromTheMainMenu_ListsTilesPerTab_BuysAndSelects_AndTheChoiceSurvivesARestart()
@@ -176,7 +176,7 @@ public class MenuTests
         Assert.False(Items.IsItemUnlocked(item._ID) && Game.GetGemsBalance() == item._Cost);
     }
 
-    // ---------- J19 Settings and audio ----------
+    // ---------- Settings and audio ----------
 
     [Fact]
     public void SettingsMenu_FromTheMainMenu_MutesAndStopsVibration_BothKeptAcrossLoadsAndRestarts()
@@ -320,7 +320,7 @@ public class MenuTests
         Assert.DoesNotContain(audio.GetComponents<AudioSource>(), s => s.isPlaying && (s.clip.name == "First" || s.clip.name == "Second"));
     }
 
-    // ---------- J20 Menus ----------
+    // ---------- Menus ----------
 
     [Fact]
     public void MainMenu_ButtonsOpenTheirScreens_AndTheIAPMenuCloses()

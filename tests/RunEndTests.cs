@@ -8,7 +8,7 @@ using Xunit;
 using static Tags;
 using static TestWorld;
 
-/// <summary>J9 obstacles, J10 pickups, J11 scoring, J12 end of run, on a main level built from pool prefabs.</summary>
+/// <summary>Obstacles, pickups, scoring, end of run, on a main level built from pool prefabs.</summary>
 public class RunEndTests
 {
     // ---------- the main level's prefabs, as the scene's pool would hold them ----------
@@ -88,7 +88,7 @@ public class RunEndTests
         return null;
     }
 
-    // ---------- J9 Obstacles ----------
+    // ---------- Obstacles ----------
 
     [Theory]
     [InlineData(0, 15)]
@@ -174,7 +174,7 @@ public class RunEndTests
         Assert.False(go.activeSelf); // every fragment flew off
     }
 
-    // ---------- J10 Pickups ----------
+    // ---------- Pickups ----------
 
     [Fact]
     public void PickupsPayGemsAndCashAndLettersSaveWordProgress()
@@ -250,7 +250,7 @@ public class RunEndTests
         Assert.InRange(used.transform.localPosition.y, -0.05f, 0.05f);
     }
 
-    // ---------- J11 Scoring ----------
+    // ---------- Scoring ----------
 
     [Fact]
     public void DistanceScoresDuringTheRunAndTheEndSavesTheHighscoreOnlyWhenBeaten()
@@ -309,7 +309,7 @@ public class RunEndTests
         Assert.Equal(1 + best / 500, gm.GetCurrentPlayerLevel());
     }
 
-    // ---------- J12 End of run ----------
+    // ---------- End of run ----------
 
     [Fact]
     public void EndOfRunPaysTheBonusShowsTheScreensAndReloadsTheMainLevel()

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The main level's load (J14) and the run: punch (J6), track (J7), player (J8), weather (J13).</summary>
+/// <summary>The main level's load and the run: punch, track, player, weather.</summary>
 public class RunTests
 {
     static GameObject[] LiveAll(string name) =>

@@ -12,7 +12,7 @@ using Xunit;
 using static TestWorld;
 using Object = UnityEngine.Object;
 
-/// <summary>J21 to J26: store, ads, social, notifications, sharing, analytics and haptics.</summary>
+/// <summary>Store, ads, social, notifications, sharing, analytics and haptics.</summary>
 public class ServiceTests
 {
     const string RemoveAds = "velterel_jd_remove_ads";
@@ -77,7 +77,7 @@ public class ServiceTests
     });
 
     [Fact]
-    public void J21_PurchaseIsPaidOnlyByTheStoreThenGivesTheItemAndTellsTheListeners()
+    public void PurchaseIsPaidOnlyByTheStoreThenGivesTheItemAndTellsTheListeners()
     {
         Boot();
         StandInStore.purchaseRequests.Clear();
@@ -107,7 +107,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J21_RestoreFindsNothingUnpaidAndAnOwnedNonConsumableIsNotBoughtAgain()
+    public void RestoreFindsNothingUnpaidAndAnOwnedNonConsumableIsNotBoughtAgain()
     {
         Boot();
         StandInStore.purchaseRequests.Clear();
@@ -123,7 +123,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J22_InterstitialShownWhenDueAfterItsIntervalAndNeverOnceRemoveAdsIsOwned()
+    public void InterstitialShownWhenDueAfterItsIntervalAndNeverOnceRemoveAdsIsOwned()
     {
         Boot();
         var ads = VELTEREL_AdManager.Instance;
@@ -154,7 +154,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J22_RewardedVideoPaysTheGemsItIsHandedElseCheckBackLater()
+    public void RewardedVideoPaysTheGemsItIsHandedElseCheckBackLater()
     {
         Boot();
         int gems = Balance(CurrencyType.Gems);
@@ -170,7 +170,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J22_AVideoOfferAnswersOnceWhenWatchedThenSkipped()
+    public void AVideoOfferAnswersOnceWhenWatchedThenSkipped()
     {
         Boot();
         var offer = Ui<UIWatchRewardedVideo>(Fill);
@@ -183,7 +183,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J22_DoubleCollectPaysTheDoubleThroughTheRewardedVideo()
+    public void DoubleCollectPaysTheDoubleThroughTheRewardedVideo()
     {
         Boot();
         var popup = ObjectPool.Instance.GetItemFromPool(Tags.GameTags.UI, "UI_CollectPopUp").GetComponent<UICollectPopUp>();
@@ -199,7 +199,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J23_LeaderboardAndAchievementsSignInAndReportTheHighscore()
+    public void LeaderboardAndAchievementsSignInAndReportTheHighscore()
     {
         Boot();
         GameDataManager.Instance.SetHighscore(420);
@@ -217,7 +217,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J24_FocusLossSchedulesTheReminderAtTheOfflineCapAndFocusGainCancelsIt()
+    public void FocusLossSchedulesTheReminderAtTheOfflineCapAndFocusGainCancelsIt()
     {
         Boot();
         var service = NPBinding.NotificationService;
@@ -233,7 +233,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J25_GameOverAndCollectPopUpShareTheScreenshot()
+    public void GameOverAndCollectPopUpShareTheScreenshot()
     {
         Boot();
         var uiCam = new GameObject("UICamera", typeof(Camera)) { tag = "UI" }.GetComponent<Camera>();
@@ -255,7 +255,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void J26_GameAnalyticsIsInitializedAtBootAndHearsTheRunStartAndEnd()
+    public void GameAnalyticsIsInitializedAtBootAndHearsTheRunStartAndEnd()
     {
         GameAnalytics.calls.Clear();
         GameManager gm = MainLevel.Load();
@@ -277,7 +277,7 @@ public class ServiceTests
     [InlineData(false, true, 0f, null)]
     [InlineData(true, true, 30f, HapticTypes.Selection)]
     [InlineData(true, false, 30f, null)]
-    public void J26_SliderStopHapticOnlyWhileVibrationIsOnAndSupportedWhereAsked(bool vibrate, bool supported, float stopAt, HapticTypes? expected)
+    public void SliderStopHapticOnlyWhileVibrationIsOnAndSupportedWhereAsked(bool vibrate, bool supported, float stopAt, HapticTypes? expected)
     {
         Boot();
         if (!vibrate)
