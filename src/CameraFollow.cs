@@ -22,7 +22,7 @@ public class CameraFollow : MonoBehaviour
 
     private Vector3 gameEndCamPos = new Vector3(0f, 3f, -3f);
 
-    private Vector3 gameSartCamEuler = new Vector3(15f, 0f, 0f);
+    private Vector3 gameStartCamEuler = new Vector3(15f, 0f, 0f);
 
     private Vector3 gameEndCamEuler = new Vector3(15f, 0f, 0f);
 
@@ -61,7 +61,7 @@ public class CameraFollow : MonoBehaviour
     private void Awake()
     {
         base.transform.position = gameStartCamPos;
-        base.transform.localEulerAngles = gameSartCamEuler;
+        base.transform.localEulerAngles = gameStartCamEuler;
         envGen = VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance;
         gm = VELTEREL_WB_Singleton<GameManager>.Instance;
         extraOperationMult = 1f;
@@ -100,21 +100,21 @@ public class CameraFollow : MonoBehaviour
         isBoost = active;
     }
 
-    private void GameManager_onSliderStop(SliderStopType arg1, float arg2)
+    private void GameManager_onSliderStop(SliderStopType stop, float forceVal)
     {
-        stopType = arg1;
+        stopType = stop;
     }
 
     private void GameManager_onGameStart()
     {
         gameEnded = false;
-        lerpMult = 10f;
+        lerpMult = defLerpMult;
         // A Perfect slider stop starts the follow stiffness at 4 instead of 1, so the camera
         // catches up faster at the start of the run.
-        float num = ((stopType == SliderStopType.Perfect) ? 4 : 1);
+        float startLerpMult = ((stopType == SliderStopType.Perfect) ? 4 : 1);
         // Stiffness eases up to 10 over 1.5 seconds of unscaled time, so a paused or slowed time
         // scale does not hold it back.
-        LeanTween.value(base.gameObject, num, 10f, 1.5f).setOnUpdate(delegate (float val)
+        LeanTween.value(base.gameObject, startLerpMult, defLerpMult, 1.5f).setOnUpdate(delegate (float val)
         {
             lerpMult = val;
         }).setIgnoreTimeScale(useUnScaledTime: true);
@@ -164,7 +164,7 @@ public class CameraFollow : MonoBehaviour
         LeanTween.cancel(base.gameObject);
         LeanTween.moveX(base.gameObject, gameStartCamPos.x, 0.75f).setEase(LeanTweenType.easeOutSine);
         LeanTween.moveY(base.gameObject, gameStartCamPos.y, 0.75f).setEase(LeanTweenType.easeOutSine);
-        LeanTween.rotate(base.gameObject, gameSartCamEuler, 0.75f).setEase(LeanTweenType.easeOutSine);
+        LeanTween.rotate(base.gameObject, gameStartCamEuler, 0.75f).setEase(LeanTweenType.easeOutSine);
     }
 
     /// <summary>
@@ -175,19 +175,18 @@ public class CameraFollow : MonoBehaviour
     {
         if (!(target == null))
         {
-            float num = lerpMult;
             // Follow distance depends on phase: 5 before a run, 2.25 during one, 6 once the game
             // has ended.
-            float num2 = ((!gm.isGameInProgress) ? ((!gameEnded) ? minDistanceBeforeStart : minDistanceAfterGameEnd) : minDistanceFromPlayer);
+            float followDistance = ((!gm.isGameInProgress) ? ((!gameEnded) ? minDistanceBeforeStart : minDistanceAfterGameEnd) : minDistanceFromPlayer);
             if (isBoost)
             {
                 // Boost pulls the camera one unit further back, e.g. 2.25 becomes 3.25 during
                 // play.
-                num2 += 1f;
+                followDistance += 1f;
             }
             // Lerp factor is lerpMult * deltaTime; at 10 and 60 fps that is about 0.17 of the
             // remaining gap per frame. A factor above 1 overshoots the target.
-            targetPos = new Vector3(base.transform.position.x, base.transform.localPosition.y, Mathf.Lerp(base.transform.position.z, target.transform.position.z - num2, num * Time.deltaTime));
+            targetPos = new Vector3(base.transform.position.x, base.transform.localPosition.y, Mathf.Lerp(base.transform.position.z, target.transform.position.z - followDistance, lerpMult * Time.deltaTime));
             // Clamps z so the camera never sits behind the default position at z = -5.
             if (targetPos.z < defCamPos.z)
             {

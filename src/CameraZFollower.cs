@@ -20,15 +20,15 @@ public class CameraZFollower : MonoBehaviour
 
     private void Update()
     {
-        Vector3 position = followCam.transform.position;
-        Vector3 position2 = base.transform.position;
-        position2.z = position.z + defDistance;
+        Vector3 camPos = followCam.transform.position;
+        Vector3 followPos = base.transform.position;
+        followPos.z = camPos.z + defDistance;
         if (xVariation > 0f)
         {
             // Follows the camera's x at reduced strength, e.g. xVariation 30 gives 70% of the
             // camera's x.
-            position2.x = position.x * (100f - xVariation) / 100f;
+            followPos.x = camPos.x * (100f - xVariation) / 100f;
         }
-        base.transform.position = position2;
+        base.transform.position = followPos;
     }
 }

@@ -194,18 +194,18 @@ public class CharacterDataManager : VELTEREL_WB_Singleton<CharacterDataManager>,
         return false;
     }
 
-    public bool IsGloveUnlocked(string cid)
+    public bool IsGloveUnlocked(string id)
     {        
         // The first glove in the file is always unlocked; an empty list throws here.
-        if (cid.Equals(glovesList[0]._ID))
+        if (id.Equals(glovesList[0]._ID))
         {
             return true;
         }
 
         PlayerGlovesData ownedGloves = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetPlayerGloveData();
-        if (ownedGloves.UnlockDict.ContainsKey(cid))
+        if (ownedGloves.UnlockDict.ContainsKey(id))
         {
-            return ownedGloves.UnlockDict[cid];
+            return ownedGloves.UnlockDict[id];
         }
         return false;
     }

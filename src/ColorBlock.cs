@@ -18,7 +18,7 @@ public class ColorBlock : MonoBehaviour, IResetToDefaults, IPlatformComponent
     private bool canScale;//can the block scale?
     private bool isPrimaryBlock;//is it the primary block
 
-    private const float maxScaleDelat = 0.25f;//max increase from default scale allowed
+    private const float maxScaleDelta = 0.25f;//max increase from default scale allowed
     private const float _startScale = 1.6f;
     public bool canChangeScale = true;//whether or not the block can change its scale
     private float scaleLerpFactor = 0.5f;//scale lerp 
@@ -65,7 +65,7 @@ public class ColorBlock : MonoBehaviour, IResetToDefaults, IPlatformComponent
             GreyOut();
     }
 
-    private void ScoringSystem_onPerfectScore(int obj)
+    private void ScoringSystem_onPerfectScore(int combo)
     {
         if (!canChangeScale) return;
         // Continuous lerp scaling stops during the grow tween so the two do not fight; it resumes
@@ -76,11 +76,11 @@ public class ColorBlock : MonoBehaviour, IResetToDefaults, IPlatformComponent
 
         // Growth is capped at 0.25 above the default. Example: target 1.4 times 1.35 gives 1.89,
         // clamped to 1.85.
-        if (perfectScale.x > defScale.x + maxScaleDelat)
-            perfectScale.x = defScale.x + maxScaleDelat;
+        if (perfectScale.x > defScale.x + maxScaleDelta)
+            perfectScale.x = defScale.x + maxScaleDelta;
 
-        if (perfectScale.z > defScale.z + maxScaleDelat)
-            perfectScale.z = defScale.z + maxScaleDelat;
+        if (perfectScale.z > defScale.z + maxScaleDelta)
+            perfectScale.z = defScale.z + maxScaleDelta;
 
         // Cancels any running tween on this block so repeated perfect hops restart the grow from
         // the current scale.

@@ -35,8 +35,8 @@ public class ColorChanger : MonoBehaviour
             shape.radius = 0.4f;
             shape.angle = 50;
 
-            var emmision = FX.emission;
-            emmision.rateOverTime = 12;
+            var emission = FX.emission;
+            emission.rateOverTime = 12;
         }
     }
 
@@ -56,8 +56,8 @@ public class ColorChanger : MonoBehaviour
 
         if (FX != null)
         {
-            var main2 = FX.main;
-            main2.startColor = VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance.GetColorForBlockColor(bcol);
+            var fxMain = FX.main;
+            fxMain.startColor = VELTEREL_WB_Singleton<EnvironmentGenerator>.Instance.GetColorForBlockColor(bcol);
 
         }
     }

@@ -55,9 +55,9 @@ public class EnvBlock : MonoBehaviour, IEnvBlock, IResetToDefaults
             // height.
             if (glove == "Glove_3"|| glove == "Glove_6")//different gloves because player height changes
             {
-                var po = defBoundsPos;
-                po.y -=0.25f;
-                BoundsGO.transform.localPosition = po;
+                var loweredPos = defBoundsPos;
+                loweredPos.y -=0.25f;
+                BoundsGO.transform.localPosition = loweredPos;
             }
             else
             {

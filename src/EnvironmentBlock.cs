@@ -159,9 +159,9 @@ public class EnvironmentBlock : MonoBehaviour,IResetToDefaults
 
     private void InitPickupAlphabet()
     {
-        var cha = VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrentCharacterToBePickedUp();
+        var currChar = VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrentCharacterToBePickedUp();
  
-        alphabet = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Alphabet, cha.ToString());
+        alphabet = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Alphabet, currChar.ToString());
         alphabet.transform.SetParent(PickupLetterHolder.transform);
         alphabet.transform.localPosition = Vector3.zero;
         alphabet.GetComponent<Pickup>().Initialize(PickupType.Alphabet);
@@ -215,9 +215,9 @@ public class EnvironmentBlock : MonoBehaviour,IResetToDefaults
             for (int i = 0; i < perfectFitFXS.Length; i++)
             {
                 var em = perfectFitFXS[i].emission;
-                var bust = em.GetBurst(0);
-                bust.count = baseFXCount + comboCount * increaseFXCount;
-                em.SetBurst(0,bust);
+                var burst = em.GetBurst(0);
+                burst.count = baseFXCount + comboCount * increaseFXCount;
+                em.SetBurst(0,burst);
             }
             // Every system's burst is set, but only the first is played.
             perfectFitFXS[0].Play();

@@ -156,11 +156,8 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 	#endregion
 	#region block color vars
 
-	/// <summary>
-	/// The red channel of Blue is the constant fogEndDistance, which evaluates to 40.
-	/// </summary>
 	private Dictionary<BlockColor, Color> bcolToColDict = new Dictionary<BlockColor, Color>() {
-		{ BlockColor.Blue, new Color32 (fogEndDistance, 89, 234, 255) },
+		{ BlockColor.Blue, new Color32 (40, 89, 234, 255) },
 		{ BlockColor.Red, new Color32 (255, 65, 65, 255) },
 		{ BlockColor.Orange, new Color32 (255, 164, 0, 255) },
 		{ BlockColor.Green, new Color32 (105, 223, 67, 255) },
@@ -443,12 +440,12 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 
 	public void InitializeDefaultBlock ()
 	{
-		var platform_obj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, "Platform_DEF");
-		defaultBlockObj = platform_obj;
-		platform_obj.transform.position = GetNextBlockPosition (null, _envBlockQ);
-		platform_obj.transform.SetParent (transform);
+		var platformObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, "Platform_DEF");
+		defaultBlockObj = platformObj;
+		platformObj.transform.position = GetNextBlockPosition (null, _envBlockQ);
+		platformObj.transform.SetParent (transform);
 
-		_prevQObj = platform_obj;
+		_prevQObj = platformObj;
 	}
 
 	void Update ()
@@ -478,7 +475,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 	/// </summary>
 	GameObject DecideAndGenerateNextBlock ()
 	{
-		GameObject obj = null;
+		GameObject blkObj = null;
 		if (_envBlockQ.Count < maxBlocksInQ) {
 			blkCounter++;
 			totalBlkCounter++;
@@ -487,43 +484,43 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 			// The first two blocks after a start or continue are always spacers; obstacles begin
 			// at the third.
 			if (blkCounter < 3) {
-				obj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, "Spacer_Blk");
+				blkObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, "Spacer_Blk");
 			} else {
-				obj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, obstaclesList[VELTEREL_WB_Singleton<GameDifficultyManager>.Instance.GetObstacleBlockIndex ()]);
+				blkObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool (Tags.GameTags.EnvBlock, obstaclesList[VELTEREL_WB_Singleton<GameDifficultyManager>.Instance.GetObstacleBlockIndex ()]);
 			}
 			// Each block is parented first, so the localPosition set below is relative to this
 			// generator.
-			obj.transform.SetParent (transform);
-			if (obj != null) {
-				currentBlock = obj;
-				lastSpawnedBlock = obj;
-				var envBlockScr = obj.GetComponent<IEnvBlock> ();
-				var tmpPos = GetNextBlockPosition (obj, _envBlockQ);
+			blkObj.transform.SetParent (transform);
+			if (blkObj != null) {
+				currentBlock = blkObj;
+				lastSpawnedBlock = blkObj;
+				var envBlockScr = blkObj.GetComponent<IEnvBlock> ();
+				var tmpPos = GetNextBlockPosition (blkObj, _envBlockQ);
 
-				obj.transform.localPosition = tmpPos;
+				blkObj.transform.localPosition = tmpPos;
 
-				bool isTriggerColorChange = false;
+				bool isAlphabetBlock = false;
 
 				if (!VELTEREL_WB_Singleton<GameManager>.Instance.isCurrentWordComplete ()) {
 					// A letter trigger is placed only while the current word is unfinished, after
 					// the 57 to 63 block gap has passed, and never in the first three blocks.
 					if (lastAlphabetShownBlkInterval >= nextAlphabetBlkCount && blkCounter > 3) {
-						isTriggerColorChange = true;
+						isAlphabetBlock = true;
 						lastAlphabetShownBlkInterval = 0;
 					}
 
-					if (isTriggerColorChange) {
+					if (isAlphabetBlock) {
 						nextAlphabetBlkCount = UnityEngine.Random.Range (averageAlphabetBlockInterval - 3, averageAlphabetBlockInterval + 3 + 1);
 					}
 				}
 				// The flag passed here is what makes this block carry the letter trigger.
-				envBlockScr.Initialize (isTriggerColorChange, false);
-				_envBlockQ.Enqueue (obj);
-				_prevQObj = obj;
+				envBlockScr.Initialize (isAlphabetBlock, false);
+				_envBlockQ.Enqueue (blkObj);
+				_prevQObj = blkObj;
 
 				// Dictionary keys must be unique per live block; a block from the pool must be
 				// released through ReturnEnvBlock before it can be added again.
-				_blkScriptsDict.Add (obj, envBlockScr);
+				_blkScriptsDict.Add (blkObj, envBlockScr);
 			}
 
 			CheckAndGenerateBoostPickup ();
@@ -552,7 +549,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 			}
 		}
 
-		return obj;
+		return blkObj;
 	}
 
 	private GameObject GetCurrentSkinnedBlock (PlatformType pt)
@@ -720,7 +717,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 		float zPos = nextBoostDistance / VELTEREL_WB_Singleton<GameDifficultyManager>.Instance.GetDistanceMultBasedOnLevel (VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrUpgradeLevelFor (UpgradeType.Fuel));
 		// Below fuel upgrade level 10 the scheduled distance is ignored and z is drawn from 900 to
 		// 1199 before dividing by the level multiplier.
-		if (VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrUpgradeLevelFor (UpgradeType.Fuel) < gameSpeedUpdateCount) {
+		if (VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrUpgradeLevelFor (UpgradeType.Fuel) < 10) {
 			zPos = UnityEngine.Random.Range (900, 1200) / VELTEREL_WB_Singleton<GameDifficultyManager>.Instance.GetDistanceMultBasedOnLevel (VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrUpgradeLevelFor (UpgradeType.Fuel));
 		}
 		return new Vector3 (xOff, 1.5f, zPos);
@@ -844,7 +841,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 		if (timeElapsedSinceSessionStart < 120f) {
 			// Before 120 s: a line from 0.95 at 0 s to 1.35 at 65 s, capped at 1.35. Example: 32.5
 			// s gives 1.15, and 65 s to 119 s stays at 1.35.
-			float speed = VELTEREL_Utilities.GetLinearlyInterpolatedYForX (timeElapsedSinceSessionStart, 0f, 0.95f, 65f, maxGameSpeed);
+			float speed = VELTEREL_Utilities.GetLinearlyInterpolatedYForX (timeElapsedSinceSessionStart, 0f, initialGameSpeed, 65f, maxGameSpeed);
 			if (speed > maxGameSpeed) {
 				speed = maxGameSpeed;
 			}
@@ -1044,7 +1041,7 @@ public class EnvironmentGenerator : VELTEREL_WB_Singleton<EnvironmentGenerator>,
 	{
 		// While the ordered walk is still running, the exclusions are not applied.
 		if (bcolIndex >= BlockColorsList.Count) {
-			return VELTEREL_Utilities.GetRandomListValueExlcuding<BlockColor> (BlockColorsList, exclusions);
+			return VELTEREL_Utilities.GetRandomListValueExcluding<BlockColor> (BlockColorsList, exclusions);
 		} else {
 			BlockColor bcolor = BlockColorsList [bcolIndex];
 			bcolIndex += 1;

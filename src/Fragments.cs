@@ -33,8 +33,8 @@ public class Fragments : MonoBehaviour
         for (int i = 0; i < fragments.Length; i++)
         {
             // Puts each child at a random point on a sphere of radius 0.25 around the parent.
-            Vector3 vector = Random.onUnitSphere * 0.25f;
-            fragments[i].localPosition = vector;
+            Vector3 randomPoint = Random.onUnitSphere * 0.25f;
+            fragments[i].localPosition = randomPoint;
         }
     }
 

@@ -302,13 +302,13 @@ public class GameDataManager : VELTEREL_WB_Singleton<GameDataManager>, IInitCall
     }
     _playerGloveData.UnlockDict = new Dictionary<string, bool> ();
 
-    List<InGameItem> charData = VELTEREL_WB_Singleton<CharacterDataManager>.Instance.GetAllGlovesData ();
-    _playerGloveData.CurrSelected = charData [0]._ID;
-    for (int i = 0; i < charData.Count; i++) {
+    List<InGameItem> gloveData = VELTEREL_WB_Singleton<CharacterDataManager>.Instance.GetAllGlovesData ();
+    _playerGloveData.CurrSelected = gloveData [0]._ID;
+    for (int i = 0; i < gloveData.Count; i++) {
       if (i == 0) {
-        _playerGloveData.UnlockDict.Add (charData [i]._ID, true);
+        _playerGloveData.UnlockDict.Add (gloveData [i]._ID, true);
       } else {
-        _playerGloveData.UnlockDict.Add (charData [i]._ID, charData [i]._Cost == 0 ? true : false);
+        _playerGloveData.UnlockDict.Add (gloveData [i]._ID, gloveData [i]._Cost == 0 ? true : false);
       }
     }
   }

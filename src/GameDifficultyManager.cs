@@ -23,7 +23,7 @@ public class GameDifficultyManager : VELTEREL_WB_Singleton<GameDifficultyManager
   public int GetDifficultyParam(int genBlockCount)
   {
     // f\left(x\right)=\frac{\left(x+5\right)}{5.5}\cdot\left(\cos\left(x/1.19\right)\right)^{2}
-    float x = (float)genBlockCount;
+    float x = genBlockCount;
     float y = ( (x + 5f) / 5.5f) * Mathf.Pow (Mathf.Cos (x / 1.19f), 2f);
     y = Mathf.Abs (y);
     int yInt = Mathf.CeilToInt (y);
@@ -70,17 +70,17 @@ public class GameDifficultyManager : VELTEREL_WB_Singleton<GameDifficultyManager
   public bool GetUnbreakableObstacleChance()
   {
     // Between 10 and 30 blocks the chance grows from 20% to 40%; below 20% it drops to 0.
-    float unbreOChance = VELTEREL_Utilities.GetLinearlyInterpolatedYForX (EnvironmentGenerator.Instance.TotalBlkCount, 10, .2f, 30, 0.4f);
+    float unbreakableChance = VELTEREL_Utilities.GetLinearlyInterpolatedYForX (EnvironmentGenerator.Instance.TotalBlkCount, 10, .2f, 30, 0.4f);
 
-    if (unbreOChance < 0.2f) {
-      unbreOChance = 0f;
+    if (unbreakableChance < 0.2f) {
+      unbreakableChance = 0f;
     }
 
-    if (unbreOChance > 0.4f) {
-      unbreOChance = 0.4f;
+    if (unbreakableChance > 0.4f) {
+      unbreakableChance = 0.4f;
     }
 
-    return VELTEREL_Utilities.GetChance ((int)(unbreOChance * 100));
+    return VELTEREL_Utilities.GetChance ((int)(unbreakableChance * 100));
   }
 
   public ObstaclePathPos GetObsPathPos()
@@ -96,11 +96,11 @@ public class GameDifficultyManager : VELTEREL_WB_Singleton<GameDifficultyManager
 
   public float GetMaxForceBasedOnUpgradeLevel(int level)
   {
-    float maxForce = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(level, 0, 5.5f, 15, 9f);
+    float maxForce = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(level, 0, GameManager.MaxForceMin, 15, GameManager.MaxForceMax);
 
-    if (maxForce > 9)
+    if (maxForce > GameManager.MaxForceMax)
     {
-      maxForce = 9;
+      maxForce = GameManager.MaxForceMax;
     }
 
     return maxForce;
@@ -108,11 +108,11 @@ public class GameDifficultyManager : VELTEREL_WB_Singleton<GameDifficultyManager
 
   public float GetMinForceBasedOnUpgradeLevel(int level)
   {
-    float minForce = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(level, 0, 4f, 15, 6f);
+    float minForce = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(level, 0, GameManager.MinForceMin, 15, GameManager.MinForceMax);
 
-    if (minForce > 6)
+    if (minForce > GameManager.MinForceMax)
     {
-      minForce = 6;
+      minForce = GameManager.MinForceMax;
     }
 
     return minForce;

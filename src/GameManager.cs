@@ -139,7 +139,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     const float UpgradeCostMult1 = 0.225f;
     const float UpgradeCostMult2 = 0.155f;
     const float UpgradeCostMult3 = 0.105f;
-    const float upgradeCostMult4 = 0.075f;
+    const float UpgradeCostMult4 = 0.075f;
     #endregion
 
     #region Initialize
@@ -165,7 +165,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     /// The run starts when the punch animation finishes, not when the slider stops. A Perfect stop
     /// skips the plain punch sound.
     /// </summary>
-    private void PlayerCharacter_onPunchAnimComplete(SliderStopType stopType, float arg2)
+    private void PlayerCharacter_onPunchAnimComplete(SliderStopType stopType, float forceVal)
     {
         StartGame();
 
@@ -270,9 +270,9 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
                 if (GameStatistics.Instance.GetStatValue("STAT_PLAY_COUNT") == 1 &&
                     (GetCurrUpgradeLevelFor(UpgradeType.Fuel)) == 0)
                 {
-                    if (GetCurrencyBalance(CurrencyType.Cash) < 200)
+                    if (GetCurrencyBalance(CurrencyType.Cash) < BaseUpgradeCost)
                     {
-                        GiveVirtualCurrency(CurrencyType.Cash, 200 - GetCurrencyBalance(CurrencyType.Cash));
+                        GiveVirtualCurrency(CurrencyType.Cash, BaseUpgradeCost - GetCurrencyBalance(CurrencyType.Cash));
                     }
                     hud.GetComponent<UIHud>().ShowUpgradeTutorial();
                 }
@@ -1168,8 +1168,8 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
         }
         else
         {
-            bool inv = LocalPlayer.GetComponent<PlayerController>().Invincible;
-            if (inv)
+            bool isInvincible = LocalPlayer.GetComponent<PlayerController>().Invincible;
+            if (isInvincible)
             {
                 OnBreakObstacle();
             }
@@ -1242,9 +1242,8 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     /// </summary>
     public float GetPercentageOfNextTarget(int score)
     {
-        int currScore = score;
         int targetScore = GetNextTargetScore();
-        float percentage = (float)currScore / (float)targetScore;
+        float percentage = (float)score / targetScore;
         return percentage;
     }
 
@@ -1279,7 +1278,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     }
 
     /// <summary>
-    /// Money and offline bonuses are 10% per level, using PickupLetterValue as the step. For
+    /// Money and offline bonuses are 10% per level. For
     /// example, money level 3 is 30%. The fuel bonus comes from the difficulty manager.
     /// </summary>
     public int GetCurrUpgradeBonusPercentFor(UpgradeType upgType)
@@ -1291,11 +1290,11 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
         }
         else if (upgType == UpgradeType.Money)
         {
-            bonusPerc = GetCurrUpgradeLevelFor(UpgradeType.Money) * GameManager.PickupLetterValue;
+            bonusPerc = GetCurrUpgradeLevelFor(UpgradeType.Money) * 10;
         }
         else if (upgType == UpgradeType.Offline)
         {
-            bonusPerc = GetCurrUpgradeLevelFor(UpgradeType.Offline) * GameManager.PickupLetterValue;
+            bonusPerc = GetCurrUpgradeLevelFor(UpgradeType.Offline) * 10;
         }
         return bonusPerc;
     }
@@ -1306,15 +1305,15 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
 
         if (upgType == UpgradeType.Fuel)
         {
-            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Fuel) + 1) * GameManager.PickupLetterValue;
+            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Fuel) + 1) * 10;
         }
         else if (upgType == UpgradeType.Money)
         {
-            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Money) + 1) * GameManager.PickupLetterValue;
+            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Money) + 1) * 10;
         }
         else if (upgType == UpgradeType.Offline)
         {
-            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Offline) + 1) * GameManager.PickupLetterValue;
+            nextBonusPerc = (GetCurrUpgradeLevelFor(UpgradeType.Offline) + 1) * 10;
         }
         return nextBonusPerc;
     }
@@ -1434,10 +1433,10 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     /// </summary>
     public int GetNextLevelUpgradeCost(int currLevel)
     {
-        int cost = 200;
+        int cost = BaseUpgradeCost;
         for (int i = 1; i < currLevel + 1; i++)
         {
-            cost += (int)(cost * GetUpgradeCostMultplierFor(cost));
+            cost += (int)(cost * GetUpgradeCostMultiplierFor(cost));
         }
 
         return cost;
@@ -1448,7 +1447,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     /// from 22.5% below 5000, to 15.5% below 10000, to 10.5% below 30000, and 7.5% after that, so
     /// the cost curve flattens as prices grow.
     /// </summary>
-    public float GetUpgradeCostMultplierFor(float currCost)
+    public float GetUpgradeCostMultiplierFor(float currCost)
     {
         if (currCost < 5000)
         {
@@ -1464,7 +1463,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
         }
         else
         {
-            return upgradeCostMult4;
+            return UpgradeCostMult4;
         }
     }
 
@@ -1727,7 +1726,7 @@ public class GameManager : VELTEREL_WB_Singleton<GameManager>, IInitCallBack
     /// <summary>
     /// Capped at 1.5, whatever the fuel level.
     /// </summary>
-    public float GetExraPunchEffectValue()
+    public float GetExtraPunchEffectValue()
     {
         float punchmod = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(GetCurrUpgradeLevelFor(UpgradeType.Fuel), 0, 1, 5, 1.5f);
         if (punchmod > 1.5f)

@@ -42,8 +42,8 @@ public class GenericHelperMethods : MonoBehaviour
                 {
                     // The reward popup is taken from the pool and appears only when the video
                     // reports success.
-                    GameObject itemFromPool = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.UI, "UI_VirtualCurrencyReward");
-                    itemFromPool.GetComponent<UIVirtualCurrencyReward>().Initialize(rewardAmt);
+                    GameObject rewardPopup = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.UI, "UI_VirtualCurrencyReward");
+                    rewardPopup.GetComponent<UIVirtualCurrencyReward>().Initialize(rewardAmt);
                 }
             });
         }

@@ -127,13 +127,13 @@ public class Obstacle : MonoBehaviour , IResetToDefaults
                 }
 
                 BrokenObj.SetActive(true);
-                ShowCollisonFX();
+                ShowCollisionFX();
             }
             else if (GameManager.Instance.LocalPlayer.GetComponent<PlayerController>().Invincible)
             {
                 UnbreakableMR.enabled = false;
                 BrokenObj.SetActive(true);
-                ShowCollisonFX();
+                ShowCollisionFX();
             }
             GameManager.Instance.OnObstacleCollide(_type);
         }
@@ -144,7 +144,7 @@ public class Obstacle : MonoBehaviour , IResetToDefaults
         }
         
     }
-    void ShowCollisonFX()
+    void ShowCollisionFX()
     {
         if(CollisionFX != null)
         {

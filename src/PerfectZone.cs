@@ -64,7 +64,7 @@ public class PerfectZone : MonoBehaviour,IPlatformComponent
         PlayerController.onCollideWith -= PlayerController_onCollideWith;
     }
 
-    private void ScoringSystem_onPerfectScore(int obj)
+    private void ScoringSystem_onPerfectScore(int combo)
     {
     }
 

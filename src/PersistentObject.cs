@@ -21,15 +21,15 @@ public class PersistentObject : MonoBehaviour
 
     private void SceneManager_sceneLoaded(Scene level, LoadSceneMode mode)
     {
-        // Index 2 is the "PersistentObject" tag. Every match but the first copy is destroyed, so
-        // the first copy survives.
-        GameObject[] array = GameObject.FindGameObjectsWithTag(Tags.TagValues[2]);
-        if (array.Length > 1)
+        // Every object with the "PersistentObject" tag but the first copy is destroyed, so the
+        // first copy survives.
+        GameObject[] persistentObjects = GameObject.FindGameObjectsWithTag(Tags.GetTagFor(Tags.GameTags.PersistenObject));
+        if (persistentObjects.Length > 1)
         {
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < persistentObjects.Length; i++)
             {
-                if (array[i] != firstCopy)
-                    Object.Destroy(array[i]);
+                if (persistentObjects[i] != firstCopy)
+                    Object.Destroy(persistentObjects[i]);
             }
         }
     }

@@ -112,12 +112,12 @@ public class Pickup : MonoBehaviour, IResetToDefaults
 
     void Show3DText(string msg, float fontSize = 5f, float yDelta = 0.5f)
     {
-        GameObject obj = ObjectPool.Instance.GetItemFromPool(Tags.GameTags.Misc, "3DText");
+        GameObject textObj = ObjectPool.Instance.GetItemFromPool(Tags.GameTags.Misc, "3DText");
         Vector3 pos = GameManager.Instance.LocalPlayer.transform.position;
         pos.z += 2f;
         pos.y += 0.75f;
-        obj.transform.position = pos;
-        obj.GetComponent<Text3D>().Init(msg, fontSize, yDelta);
+        textObj.transform.position = pos;
+        textObj.GetComponent<Text3D>().Init(msg, fontSize, yDelta);
     }
 
     /// <summary>

@@ -56,7 +56,7 @@ public class PickupGenerator : MonoBehaviour
     /// Collected pickups return themselves to the pool, so they are dropped from the list to avoid
     /// returning them twice.
     /// </summary>
-    private void Pickup_onPickup(PickupType arg1, int arg2, GameObject pickupObj)
+    private void Pickup_onPickup(PickupType ptype, int amt, GameObject pickupObj)
     {
         if (pickupList.Contains(pickupObj))
         {

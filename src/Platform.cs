@@ -336,18 +336,18 @@ public class Platform : MonoBehaviour, IEnvBlock, IResetToDefaults {
 	{
 		for (int i = 0; i < colorBlocks.Count; i++)
 		{
-			GameObject obj = colorBlocks[i].transform.parent.gameObject;
-			Vector3 currP = obj.transform.localPosition;			
+			GameObject blockParent = colorBlocks[i].transform.parent.gameObject;
+			Vector3 currPos = blockParent.transform.localPosition;			
 
-			if(currP.x < 0)
+			if(currPos.x < 0)
 			{
-				LTBezierPath mP = new LTBezierPath(new Vector3[] { currP, new Vector3(-currP.x, 0f, 1f), new Vector3(currP.x, 0f, 1f), new Vector3(-currP.x, 0f, 0f) });
-				LeanTween.moveLocal(obj, mP, 1f).setEase(LeanTweenType.linear);
+				LTBezierPath path = new LTBezierPath(new Vector3[] { currPos, new Vector3(-currPos.x, 0f, 1f), new Vector3(currPos.x, 0f, 1f), new Vector3(-currPos.x, 0f, 0f) });
+				LeanTween.moveLocal(blockParent, path, 1f).setEase(LeanTweenType.linear);
 			}
 			else
 			{
-				LTBezierPath mP = new LTBezierPath(new Vector3[] { currP, new Vector3(-currP.x, 0f, -1f), new Vector3(currP.x, 0f, -1f), new Vector3(-currP.x, 0f, 0f) });
-				LeanTween.moveLocal(obj, mP, 1f).setEase(LeanTweenType.linear);
+				LTBezierPath path = new LTBezierPath(new Vector3[] { currPos, new Vector3(-currPos.x, 0f, -1f), new Vector3(currPos.x, 0f, -1f), new Vector3(-currPos.x, 0f, 0f) });
+				LeanTween.moveLocal(blockParent, path, 1f).setEase(LeanTweenType.linear);
 			}
 		}
 	}

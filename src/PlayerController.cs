@@ -31,7 +31,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 	private float currForceVal;
 	private BoxCollider boxCol;
 	private float defColZSize;
-	private bool fueldEndingSent;
+	private bool fuelEndingSent;
 	public static event System.Action<GameObject> onCollideWith;
 	public static event System.Action<bool> onBoostStatus;
 	public static event System.Action onFuelEnding;
@@ -121,12 +121,12 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 		VELTEREL_WB_Singleton<GameManager>.Instance.PlayBoostSFX();
 		// Weak launches (force below 3) get a stronger push and one extra second. Both are then
 		// scaled by the extra multiplier: 3 s becomes 4 s, and at 1.5x becomes 6 s.
-		boostZMove = ((currForceVal < 3f) ? 1.125f : 0.75f);
+		boostZMove = ((currForceVal < 3f) ? 1.125f : boostMoveVal);
 		boostZMove *= VELTEREL_WB_Singleton<GameManager>.Instance.GetBoostExtraMult();
 		time = ((currForceVal < 3f) ? (time + 1f) : time);
 		time *= VELTEREL_WB_Singleton<GameManager>.Instance.GetBoostExtraMult();
 		isInvincible = true;
-		fueldEndingSent = false;
+		fuelEndingSent = false;
 		if (PlayerController.onBoostStatus != null)
 		{
 			PlayerController.onBoostStatus(true);
@@ -180,19 +180,19 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 	private void LoadVisualCharacter()
 	{
 		string currentSelectedCharacter = VELTEREL_WB_Singleton<GameDataManager>.Instance.GetCurrentSelectedCharacter();
-		GameObject itemFromPool = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Player, currentSelectedCharacter);
+		GameObject character = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Player, currentSelectedCharacter);
 		// Pooled characters are re-parented under Model and their local transform is zeroed.
-		itemFromPool.transform.SetParent(Model.transform);
-		itemFromPool.transform.localPosition = Vector3.zero;
-		itemFromPool.transform.localScale = Vector3.one;
-		itemFromPool.transform.localEulerAngles = Vector3.zero;
-		itemFromPool.GetComponent<PlayerCharacter>().Init(CharacterMode.Normal);
+		character.transform.SetParent(Model.transform);
+		character.transform.localPosition = Vector3.zero;
+		character.transform.localScale = Vector3.one;
+		character.transform.localEulerAngles = Vector3.zero;
+		character.GetComponent<PlayerCharacter>().Init(CharacterMode.Normal);
 	}
 
 	public void StartGame()
 	{
 		canMove = true;
-		fueldEndingSent = false;
+		fuelEndingSent = false;
 		rb.isKinematic = false;
 		base.transform.localRotation = initialRot;
 		speedMult = 1f;
@@ -202,7 +202,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 		});
 		// Eases the time scale to the punch slow-motion value, then back to 1 over 1.25 s of real
 		// time.
-		LeanTween.value(base.gameObject, Time.timeScale, VELTEREL_WB_Singleton<GameManager>.Instance.GetExraPunchEffectValue(), 0.25f).setEase(LeanTweenType.easeOutCubic).setOnUpdate(delegate(float val)
+		LeanTween.value(base.gameObject, Time.timeScale, VELTEREL_WB_Singleton<GameManager>.Instance.GetExtraPunchEffectValue(), 0.25f).setEase(LeanTweenType.easeOutCubic).setOnUpdate(delegate(float val)
 		{
 			Time.timeScale = val;
 		})
@@ -220,7 +220,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 	{
 		// Scales per-frame movement to a 60 fps baseline, so a 30 fps frame gives 2 and moves
 		// twice as far.
-		float num = Time.deltaTime / 0.0166666675f;
+		float frameMult = Time.deltaTime / 0.0166666675f;
 		Vector3 localPosition = base.transform.localPosition;
 		if (Input.touchCount > 0)
 		{
@@ -234,11 +234,11 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 			case TouchPhase.Moved:
 				// The offset is measured from where the touch began. A 100 px drag gives 100 *
 				// 0.015 * 1.2 = 1.8 units.
-				delta = (touch.position.x - touchStartXPos) * 0.015f * moveSensitivity;
+				delta = (touch.position.x - touchStartXPos) * moveMult * moveSensitivity;
 				localPosition.x = Mathf.Lerp(localPosition.x, touchStartXPlayerPos + delta, Time.deltaTime * 15f);
 				break;
 			case TouchPhase.Stationary:
-				delta = (touch.position.x - touchStartXPos) * 0.015f * moveSensitivity;
+				delta = (touch.position.x - touchStartXPos) * moveMult * moveSensitivity;
 				localPosition.x = Mathf.Lerp(localPosition.x, touchStartXPlayerPos + delta, Time.deltaTime * 15f);
 				break;
 			}
@@ -248,15 +248,15 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 			// Share of the launch force already spent: force 10 gives 0 and force 4 gives 0.6.
 			// Force above 10 is clamped to 0, but nothing caps it above 1 once the force drops
 			// below zero.
-			float num2 = (10f - currForceVal) / 10f;
-			if (num2 < 0f)
+			float forceSpent = (baseForceVal - currForceVal) / baseForceVal;
+			if (forceSpent < 0f)
 			{
-				num2 = 0f;
+				forceSpent = 0f;
 			}
 			// Forward step for this frame. Any active boost is added on top, so a boost keeps the
 			// run going after the force curve gives out; both scale with the frame time.
-			float num3 = VELTEREL_WB_Singleton<GameManager>.Instance.GetForceMoveCurve(num2) * 0.45f * num + boostZMove * num;
-			localPosition.z += num3;
+			float zStep = VELTEREL_WB_Singleton<GameManager>.Instance.GetForceMoveCurve(forceSpent) * zMoveMult * frameMult + boostZMove * frameMult;
+			localPosition.z += zStep;
 			// X is only clamped and written while canMove is set, so steering has no effect before
 			// the start or after the end.
 			if (localPosition.x < -3f)
@@ -271,16 +271,16 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 			currForceVal -= Time.deltaTime;
 			// The run ends on the first frame with no forward step. canMove is cleared first, so
 			// EndGame is called only once.
-			if (num3 <= 0f)
+			if (zStep <= 0f)
 			{
 				canMove = false;
 				VELTEREL_WB_Singleton<GameManager>.Instance.EndGame();
 			}
 			// Fires once per boost cycle. BoostIt and StartGame clear the flag so it can fire
 			// again.
-			if (currForceVal < 3f && num3 < 0.5f && !fueldEndingSent)
+			if (currForceVal < 3f && zStep < 0.5f && !fuelEndingSent)
 			{
-				fueldEndingSent = true;
+				fuelEndingSent = true;
 				if (PlayerController.onFuelEnding != null)
 				{
 					PlayerController.onFuelEnding();
@@ -338,8 +338,8 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 
 	private void ShowFX()
 	{
-		GameObject itemFromPool = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Misc, "Fragments");
-		itemFromPool.transform.position = base.transform.position;
+		GameObject fragments = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Misc, "Fragments");
+		fragments.transform.position = base.transform.position;
 	}
 
 	public void ResetToDefaults()
@@ -352,7 +352,7 @@ public class PlayerController : MonoBehaviour, IResetToDefaults
 		CameraFollow.target = null;
 		isEnd = false;
 		WaterFX.Stop(true);
-		fueldEndingSent = false;
+		fuelEndingSent = false;
 		boostZMove = 0f;
 		if (shadowScript != null)
 		{

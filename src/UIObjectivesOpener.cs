@@ -26,7 +26,7 @@ public class UIObjectivesOpener : MonoBehaviour {
     }
 
     void CheckForUpdate() {
-        bool status = VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.IsRewardAvaialable();
+        bool status = VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.IsRewardAvailable();
         if(status) {
             Indicator.SetActive(true);
         } else {

@@ -60,28 +60,28 @@ public class VELTEREL_DR_ObjectivesManager : VELTEREL_WB_Singleton<VELTEREL_DR_O
 	/// <summary>
 	/// Adding a duplicate id makes Dictionary.Add throw.
 	/// </summary>
-	private void CreateObjective (string id, string assStatid, VELTEREL_DR_ObjectiveType objtype, List<VELTEREL_DR_ObjectiveTarget> targets, bool isCumulative = false, bool isDirectRead = false)
+	private void CreateObjective (string id, string associatedStatID, VELTEREL_DR_ObjectiveType objtype, List<VELTEREL_DR_ObjectiveTarget> targets, bool isCumulative = false, bool isDirectRead = false)
 	{
-		VELTEREL_DR_Objective o = new VELTEREL_DR_Objective(id, assStatid, objtype, targets, isCumulative, isDirectRead);
+		VELTEREL_DR_Objective o = new VELTEREL_DR_Objective(id, associatedStatID, objtype, targets, isCumulative, isDirectRead);
 		objectivesDict.Add(id, o);
 	}
 
 	private void LoadObjsFromData ()
 	{
-		Dictionary<string, VELTEREL_DR_Objective> objs = GameDataManager.Instance.GetGameObjectives();	
-		if (objs != null && objs.Count > 0) {
-			foreach(var obj in objs.Values) {
+		Dictionary<string, VELTEREL_DR_Objective> savedObjectives = GameDataManager.Instance.GetGameObjectives();	
+		if (savedObjectives != null && savedObjectives.Count > 0) {
+			foreach(var savedObjective in savedObjectives.Values) {
 				// Saved objectives and targets whose ids are no longer defined are dropped, and
 				// the merged set is saved back.
-				if (objectivesDict.ContainsKey(obj.id)) {
-					List<VELTEREL_DR_ObjectiveTarget> tars = obj.targets;
-					for(int i=0; i<tars.Count; i++) {
+				if (objectivesDict.ContainsKey(savedObjective.id)) {
+					List<VELTEREL_DR_ObjectiveTarget> savedTargets = savedObjective.targets;
+					for(int i=0; i<savedTargets.Count; i++) {
 						// Matching is by target id, so reordering or retuning targets in code
 						// keeps the saved progress.
-						VELTEREL_DR_ObjectiveTarget tarOrig = objectivesDict[obj.id].targets.FirstOrDefault(p=>p.id == tars[i].id);
-						if (tarOrig != null) {
-							tarOrig.curr = tars[i].curr;
-							tarOrig.status = tars[i].status;
+						VELTEREL_DR_ObjectiveTarget definedTarget = objectivesDict[savedObjective.id].targets.FirstOrDefault(p=>p.id == savedTargets[i].id);
+						if (definedTarget != null) {
+							definedTarget.curr = savedTargets[i].curr;
+							definedTarget.status = savedTargets[i].status;
 						}
 					}
 				}
@@ -190,7 +190,7 @@ public class VELTEREL_DR_ObjectivesManager : VELTEREL_WB_Singleton<VELTEREL_DR_O
 		return objectivesDict;
 	}
 
-	public bool IsRewardAvaialable ()
+	public bool IsRewardAvailable ()
 	{
 		if (targetsYetToBeClaimed.Count > 0) {
 			return true;

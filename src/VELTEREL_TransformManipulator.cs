@@ -53,7 +53,7 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
     LeanTweenType _easeTypeSecondHalf;
     float zOffsetFromPlayer;
     Collider _TriggerCollider;
-    bool _isTriggerred;
+    bool _isTriggered;
     Rigidbody rb;
     bool defRbGravityVal;
     bool defRbIsKinematicVal;
@@ -97,7 +97,7 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
         _rotAngle = _defRotAngle;
         if (_TriggerCollider != null)
             _TriggerCollider.enabled = true;
-        _isTriggerred = false;
+        _isTriggered = false;
         if (rb != null) {
             rb.useGravity = defRbGravityVal;
             rb.isKinematic = defRbIsKinematicVal;
@@ -110,31 +110,31 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
     private void OnTriggerEnter(Collider col) {
         if (_TriggerCollider != null && col.attachedRigidbody != null && col.attachedRigidbody.gameObject.Equals(GameManager.Instance.LocalPlayer)) {
             _TriggerCollider.enabled = false;
-            if (_type == ManipulationType.OnTriggerMove && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggerred) {
+            if (_type == ManipulationType.OnTriggerMove && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggered) {
                 // The short random delay of 0.1 to 0.2s staggers neighbouring obstacles;
-                // _isTriggerred is checked again in the callback because it may have changed
+                // _isTriggered is checked again in the callback because it may have changed
                 // during the wait.
                 LeanTween.value(gameObject, 0f, 1f, Random.Range(0.1f, halfBackRotateWait)).setOnComplete(() => {
-                    if (!_isTriggerred) {
-                        _isTriggerred = true;
+                    if (!_isTriggered) {
+                        _isTriggered = true;
                         DecideMoveTypeAndStart();
                     }
                 });
             }
-            if (_type == ManipulationType.OnTriggerRotate && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggerred) {
+            if (_type == ManipulationType.OnTriggerRotate && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggered) {
                 LeanTween.value(gameObject, 0f, 1f, Random.Range(0.1f, halfBackRotateWait)).setOnComplete(() => {
-                    if (!_isTriggerred) {
-                        _isTriggerred = true;
+                    if (!_isTriggered) {
+                        _isTriggered = true;
                         DecideRotateTypeAndStart();
                     }
                 });
             }
-            if (_type == ManipulationType.OnTriggerFreeFall && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggerred) {
+            if (_type == ManipulationType.OnTriggerFreeFall && VELTEREL_Utilities.GetChance(_onTriggerChance) && !_isTriggered) {
                 // Free fall needs a Rigidbody on this object; rb is used without a null check
                 // here.
                 LeanTween.value(gameObject, 0f, 1f, Random.Range(0.1f, halfBackRotateWait)).setOnComplete(() => {
-                    if (!_isTriggerred) {
-                        _isTriggerred = true;
+                    if (!_isTriggered) {
+                        _isTriggered = true;
                         rb.useGravity = true;
                     }
                 });
@@ -212,30 +212,30 @@ public class VELTEREL_TransformManipulator : MonoBehaviour {
     /// axis is read from the transform at call time.
     /// </summary>
     void RotateBasedOnAxis(float t) {
-        LeanTweenType effType = LeanTweenType.linear;
+        LeanTweenType easeType = LeanTweenType.linear;
         // OnTriggerFreeFall never reaches this method, so only the move and rotate trigger types
         // use the custom ease.
         if (_type == ManipulationType.OnTriggerMove || _type == ManipulationType.OnTriggerRotate) {
-            effType = _onTriggerEaseType;
+            easeType = _onTriggerEaseType;
         }
         switch (_axis) {
             case OnAxis.X:
-                LeanTween.rotateAround(gameObject, transform.right, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, transform.right, _rotAngle, t).setEase(easeType);
                 break;
             case OnAxis.Y:
-                LeanTween.rotateAround(gameObject, transform.up, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, transform.up, _rotAngle, t).setEase(easeType);
                 break;
             case OnAxis.Z:
-                LeanTween.rotateAround(gameObject, transform.forward, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, transform.forward, _rotAngle, t).setEase(easeType);
                 break;
             case OnAxis.NX:
-                LeanTween.rotateAround(gameObject, -transform.right, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, -transform.right, _rotAngle, t).setEase(easeType);
                 break;
             case OnAxis.NY:
-                LeanTween.rotateAround(gameObject, -transform.up, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, -transform.up, _rotAngle, t).setEase(easeType);
                 break;
             case OnAxis.NZ:
-                LeanTween.rotateAround(gameObject, -transform.forward, _rotAngle, t).setEase(effType);
+                LeanTween.rotateAround(gameObject, -transform.forward, _rotAngle, t).setEase(easeType);
                 break;
             default:
                 break;

@@ -17,7 +17,7 @@ public class VELTEREL_Utilities
     /// Shuffles the caller's list in place. At least one value must not be excluded, or indexing
     /// the empty filtered list throws.
     /// </summary>
-    public static T GetRandomListValueExlcuding<T>(List<T> values, T[] exclusions)
+    public static T GetRandomListValueExcluding<T>(List<T> values, T[] exclusions)
     {
         values = ShuffleList(values);
 
@@ -229,19 +229,19 @@ public class VELTEREL_Utilities
     /// <param name="scaler">Canvas Scaler</param>
     public static Vector2 GetScaledScreenPos(Vector2 pos, CanvasScaler scaler)
     {
-        float scaleFactor = 1;
+        float scaleFactorX = 1;
 
-        float scaleChange = 1;
+        float scaleFactorY = 1;
         
         // Both axes are scaled only when the width differs from the reference. For example,
         // reference 1080x1920 on a 540x960 screen doubles both.
         if (scaler.referenceResolution.x != Screen.width)
         {
-            scaleFactor = scaler.referenceResolution.x / Screen.width;
-            scaleChange = scaler.referenceResolution.y / Screen.height;
+            scaleFactorX = scaler.referenceResolution.x / Screen.width;
+            scaleFactorY = scaler.referenceResolution.y / Screen.height;
         }
 
-        Vector2 returnval = new Vector2(pos.x * scaleFactor, pos.y * scaleChange);
+        Vector2 returnval = new Vector2(pos.x * scaleFactorX, pos.y * scaleFactorY);
 
         return returnval;
     }
@@ -289,7 +289,7 @@ public class VELTEREL_Utilities
     /// <summary>
     /// Returns a converted Sprite from given Texture
     /// </summary>
-    public static Sprite GetSpriteFromTexutre2D(Texture2D tex)
+    public static Sprite GetSpriteFromTexture2D(Texture2D tex)
     {
         if (tex != null)
         {
@@ -309,14 +309,14 @@ public class VELTEREL_Utilities
         // into a new texture. Otherwise the sprite's own texture is returned. GetPixels requires a
         // readable texture.
         if (sprite.rect.width != sprite.texture.width) {
-            Texture2D newText = new Texture2D((int)sprite.rect.width,(int)sprite.rect.height);
+            Texture2D newTex = new Texture2D((int)sprite.rect.width,(int)sprite.rect.height);
             Color[] newColors = sprite.texture.GetPixels((int)sprite.textureRect.x, 
                 (int)sprite.textureRect.y, 
                 (int)sprite.textureRect.width, 
                 (int)sprite.textureRect.height );
-            newText.SetPixels(newColors);
-            newText.Apply();
-            return newText;
+            newTex.SetPixels(newColors);
+            newTex.Apply();
+            return newTex;
         }
         return sprite.texture;
     }
@@ -482,7 +482,7 @@ public class VELTEREL_Utilities
         if(hex.Length == 8){
             a = byte.Parse(hex.Substring(6,2), System.Globalization.NumberStyles.HexNumber);
         }
-        return (Color)new Color32(r,g,b,a);
+        return new Color32(r,g,b,a);
     }
 
     public static float GetLinearlyInterpolatedYForX(float x, float x1, float y1, float x2, float y2)

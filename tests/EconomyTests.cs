@@ -179,7 +179,7 @@ public class EconomyTests
         Assert.Equal("highscore_30", current.id);
         Assert.Equal(25, current.curr);
         Assert.Equal(3, objectives.GetCurrentActiveTargetOfObjective("STAT_PLAY_COUNT").curr);
-        Assert.False(objectives.IsRewardAvaialable());
+        Assert.False(objectives.IsRewardAvailable());
     }
 
     // ---------- Offline earnings ----------
