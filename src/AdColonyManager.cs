@@ -74,27 +74,27 @@ public class AdColonyManager : VELTEREL_WB_Singleton<AdColonyManager>, IInitCall
 	/// Clearing rvAd here makes IsRewardedVideoAvailable return false until a new ad has been
 	/// cached.
 	/// </summary>
-	private void AdColony_Ads_OnRewardGranted(string zoneid, bool success, string arg3, int arg4) {
+	private void AdColony_Ads_OnRewardGranted(string zoneid, bool success, string rewardName, int rewardAmount) {
 
 		isRVSuccess = success;
 		rvAd = null;
 	}
 
 	void ConfigureAds() {
-		AppOptions ao = new AppOptions();
-		ao.UserId = "HC";
-		ao.AdOrientation = AdOrientationType.AdColonyOrientationPortrait;
-		string[] adseverZones = new string[1] {
+		AppOptions appOptions = new AppOptions();
+		appOptions.UserId = "HC";
+		appOptions.AdOrientation = AdOrientationType.AdColonyOrientationPortrait;
+		string[] zoneIds = new string[1] {
 			RVZoneIDAndroid
 		};
 
-		Ads.Configure("YOUR_ADCOLONY_APP_ID", ao, adseverZones);
+		Ads.Configure("YOUR_ADCOLONY_APP_ID", appOptions, zoneIds);
 	}
 	void RequestRVAd(string zoneid) {
-		AdOptions ao = new AdOptions();
-		ao.ShowPostPopup = false;
-		ao.ShowPrePopup = false;
-		Ads.RequestInterstitialAd(RVZoneIDAndroid, ao);
+		AdOptions adOptions = new AdOptions();
+		adOptions.ShowPostPopup = false;
+		adOptions.ShowPrePopup = false;
+		Ads.RequestInterstitialAd(RVZoneIDAndroid, adOptions);
 	}
 	/// <summary>
 	/// A new ad is requested only when none is held or the held one has expired, so repeated calls
@@ -120,10 +120,10 @@ public class AdColonyManager : VELTEREL_WB_Singleton<AdColonyManager>, IInitCall
 	/// When no ad is ready nothing happens and the callback is never called, so the caller must
 	/// check availability first.
 	/// </summary>
-	public void ShowRewardedVideo(Action<bool> onCompelteCallback) {
+	public void ShowRewardedVideo(Action<bool> onCompleteCallback) {
 
 		if (IsRewardedVideoAvailable()) {
-			onVideoCompleteCallback = onCompelteCallback;
+			onVideoCompleteCallback = onCompleteCallback;
 			Ads.ShowAd(rvAd);
 		}
 	}

@@ -68,8 +68,8 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
     {
         // A banner still shown is destroyed before the new one takes its place.
         HideBannerAd();
-        string adUnityID = string.Empty; 
-        bannerView = new BannerView(adUnityID, AdSize.Banner, AdPosition.Bottom);
+        string adUnitID = string.Empty; 
+        bannerView = new BannerView(adUnitID, AdSize.Banner, AdPosition.Bottom);
         AdRequest request = new AdRequest.Builder().Build();
         bannerView.LoadAd(request);
 
@@ -98,7 +98,7 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
 
     public void CacheInterstitial()
     {
-        string adUnityID = "YOUR_INTERSTITIAL_AD_UNIT_ID";
+        string adUnitID = "YOUR_INTERSTITIAL_AD_UNIT_ID";
 
         // A loaded interstitial is kept, so repeated calls do not discard a ready ad.
         if (interstitial != null && interstitial.IsLoaded())
@@ -106,21 +106,21 @@ public class AdmobManager : VELTEREL_WB_Singleton<AdmobManager>, IInitCallBack
             return;
         }
 
-        interstitial = new InterstitialAd(adUnityID);
+        interstitial = new InterstitialAd(adUnitID);
         AdRequest request = new AdRequest.Builder().Build();
         interstitial.LoadAd(request);
     }
 
     public void CacheRewardedVideo()
     {
-        string adUnityID = string.Empty;
+        string adUnitID = string.Empty;
         if (rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
         {
             return;
         }
         Debug.Log("<color=red>Caching ad!</color");
         AdRequest request = new AdRequest.Builder().Build();
-        rewardBasedVideo.LoadAd(request, adUnityID);
+        rewardBasedVideo.LoadAd(request, adUnitID);
     }
 
     public void ShowInterstitial()

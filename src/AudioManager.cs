@@ -49,7 +49,7 @@ public class AudioManager : VELTEREL_WB_Singleton<AudioManager>, IInitCallBack
         InitComplete();
     }
 
-    private void SceneManager_sceneLoaded(Scene level, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         InitSoundVolumes();
     }

@@ -5,7 +5,7 @@ using UnityEngine.SocialPlatforms;
 
 public class SocialPlatformManager : VELTEREL_WB_Singleton<SocialPlatformManager>, IInitCallBack
 {
-	private const string hs_lb_is_ios = "YOUR_IOS_LEADERBOARD_ID";
+	private const string hs_lb_id_ios = "YOUR_IOS_LEADERBOARD_ID";
 	private const string hs_lb_id_android = "YOUR_ANDROID_LEADERBOARD_ID";
 	
 	public void Init (Action callBack)

@@ -254,10 +254,10 @@ public class UIComponentAnimator : MonoBehaviour {
 
 				case ContinuousAnimType.SinScale:
 				
-				float val = Mathf.Sin(Time.realtimeSinceStartup * 6 * (1f / (float)animSpeed));
-				val = Mathf.Abs(val) * (ScaleFactor-1);
+				float scaleOffset = Mathf.Sin(Time.realtimeSinceStartup * 6 * (1f / (float)animSpeed));
+				scaleOffset = Mathf.Abs(scaleOffset) * (ScaleFactor-1);
 				
-				transform.localScale = new Vector3(1 + val, 1 + val, 1 + val);
+				transform.localScale = new Vector3(1 + scaleOffset, 1 + scaleOffset, 1 + scaleOffset);
 
 				yield return new WaitForSecondsRealtime(0);
 
@@ -268,9 +268,9 @@ public class UIComponentAnimator : MonoBehaviour {
 				
 				if(rt != null)
 				{
-					float val2 = Mathf.Sin(Time.realtimeSinceStartup  * 6 * (1f / (float)animSpeed));
+					float sinValue = Mathf.Sin(Time.realtimeSinceStartup  * 6 * (1f / (float)animSpeed));
 					
-					Vector3 moveVal = val2 * MoveValues;
+					Vector3 moveVal = sinValue * MoveValues;
 					
 					rt.anchoredPosition = new Vector3(defaultPos.x + moveVal.x, defaultPos.y + moveVal.y);
 				}

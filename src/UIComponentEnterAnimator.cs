@@ -85,7 +85,7 @@ public class UIComponentEnterAnimator : MonoBehaviour
         rt = (RectTransform)transform;
         // The rest position is captured once; slide animations always return here, so moving the
         // panel later at runtime is not picked up.
-        defPos = (Vector3)rt.anchoredPosition;
+        defPos = rt.anchoredPosition;
 
         if (CG == null)
         {

@@ -26,8 +26,8 @@ public class UIContinueGameMenu : MonoBehaviour
         LeanTween.value(gameObject, (float val)
            =>
         {
-            FillerImg.fillAmount = val / 5f;
-        }, 5f, 0f, 5f).setOnComplete(() =>
+            FillerImg.fillAmount = val / GameManager.ContinueGameTimeout;
+        }, GameManager.ContinueGameTimeout, 0f, GameManager.ContinueGameTimeout).setOnComplete(() =>
         {
             OnSkip();
             

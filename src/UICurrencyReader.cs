@@ -42,7 +42,7 @@ public class UICurrencyReader : MonoBehaviour
             // Counts up from the old balance, e.g. balance 150 after adding 50 tweens 100 to 150
             // over 0.7 seconds.
             int oldVal = currAmount - amountAdded;
-            LeanTween.value(gameObject, SetAmount, (float)(oldVal), (float)balance, 0.7f).setEase(LeanTweenType.easeOutSine).setIgnoreTimeScale(true);
+            LeanTween.value(gameObject, SetAmount, oldVal, balance, 0.7f).setEase(LeanTweenType.easeOutSine).setIgnoreTimeScale(true);
         }
         else
         {
@@ -66,8 +66,8 @@ public class UICurrencyReader : MonoBehaviour
     void SetAmount(float value)
     {
         // Floors so tweened in-between values show as whole numbers.
-        int aryAmount = Mathf.FloorToInt(value);
-        Amount.text = aryAmount + "";
+        int shownAmount = Mathf.FloorToInt(value);
+        Amount.text = shownAmount + "";
     }
 
 }

@@ -8,7 +8,7 @@ public class UICurrentBallIcon : MonoBehaviour
 
     public Image BallIcon;
 
-    private Coroutine ballcyclecr;
+    private Coroutine ballCycleCoroutine;
 
     void OnEnable()
     {
@@ -22,7 +22,7 @@ public class UICurrentBallIcon : MonoBehaviour
         // Stops the ball cycling coroutine, which otherwise loops forever, so it does not continue
         // while disabled.
         StopAllCoroutines();
-        ballcyclecr = null;
+        ballCycleCoroutine = null;
     }
 
     void UIBallSelector_onBallSelected(string ballname)
@@ -30,7 +30,7 @@ public class UICurrentBallIcon : MonoBehaviour
         UpdateIcon();
     }
 
-    IEnumerator CycleTrhoughBalls()
+    IEnumerator CycleThroughBalls()
     {
         var allBalls = VELTEREL_WB_Singleton<CharacterDataManager>.Instance.GetAllCharactersData();
 

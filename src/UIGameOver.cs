@@ -137,27 +137,27 @@ public class UIGameOver : MonoBehaviour {
     public void ShareScreenshot()
     {
         // variables
-        string _shareMsg = string.Empty;
+        string shareText = string.Empty;
 
         if(Application.platform == RuntimePlatform.Android)
         {
             // The store link is added straight after the message with no separator; other
             // platforms share an empty text.
-            _shareMsg = shareMsg + androidUrl;
+            shareText = shareMsg + androidUrl;
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            _shareMsg = shareMsg + iosUrl;
+            shareText = shareMsg + iosUrl;
         }
         // ss
         { 
             //create share Sheet
-            ShareSheet _iosShareSheet    = new ShareSheet ();
+            ShareSheet shareSheet    = new ShareSheet ();
 
             //add data
-            _iosShareSheet.Text         = _shareMsg; 
+            shareSheet.Text         = shareText; 
 
-            GameObject SS_UI = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.UI, "UI_ScreenShot");
+            GameObject screenshotUI = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.UI, "UI_ScreenShot");
 
             Camera UICam = null;
             for(int i=0; i<Camera.allCameras.Length; ++i)
@@ -171,23 +171,23 @@ public class UIGameOver : MonoBehaviour {
 
             // The screenshot overlay is set up for the UI camera first, so it appears in the
             // captured image and is returned to the pool afterwards.
-            SS_UI.GetComponent<UIScreenshot>().Inititalize(UICam);
+            screenshotUI.GetComponent<UIScreenshot>().Inititalize(UICam);
 
-            var SS_RT = VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT;
+            var screenshotRT = VELTEREL_WB_Singleton<GameManager>.Instance.screenshotRT;
 
             // Renders the UI camera into the texture stored by GameManager, drawing over the
             // earlier full-scene capture.
-            UICam.targetTexture = SS_RT;
+            UICam.targetTexture = screenshotRT;
             UICam.Render();
             UICam.targetTexture = null;
 
-            VELTEREL_WB_Singleton<ObjectPool>.Instance.ReturnItemToPool(SS_UI);
+            VELTEREL_WB_Singleton<ObjectPool>.Instance.ReturnItemToPool(screenshotUI);
 
             // Create Texture2D from same RenderTexture
             Texture2D texture = new Texture2D(Screen.width, Screen.height);
             // ReadPixels copies from the active render texture, so this must be set before the
             // read and cleared after.
-            RenderTexture.active = SS_RT;
+            RenderTexture.active = screenshotRT;
             texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             texture.Apply();
 
@@ -196,11 +196,11 @@ public class UIGameOver : MonoBehaviour {
             RenderTexture.active = null;
 
 
-            _iosShareSheet.AttachImage(texture);
+            shareSheet.AttachImage(texture);
 
             // show popover controller
             NPBinding.UI.SetPopoverPointAtLastTouchPosition ();
-            NPBinding.Sharing.ShowView (_iosShareSheet, (eShareResult _result) => { Destroy(texture); });
+            NPBinding.Sharing.ShowView (shareSheet, (eShareResult _result) => { Destroy(texture); });
         }    
     }        
 }

@@ -105,10 +105,10 @@ public class UIMainGame : MonoBehaviour, IResetToDefaults {
     void Show3DText(string msg, float fontSize = 5f, float yDelta = 0.5f) {
         // Refreshes the score text without the "m" suffix that Update adds in continuous mode.
         ScoreText.text = VELTEREL_WB_Singleton<ScoringSystem>.Instance.SessionScore.ToString();
-        GameObject tmp = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Misc,"3DText");
+        GameObject textObj = VELTEREL_WB_Singleton<ObjectPool>.Instance.GetItemFromPool(Tags.GameTags.Misc,"3DText");
         Vector3 pos = VELTEREL_WB_Singleton<GameManager>.Instance.LocalPlayer.transform.position;
-        tmp.transform.position = pos;
-        tmp.GetComponent<Text3D>().Init(msg,fontSize,yDelta);
+        textObj.transform.position = pos;
+        textObj.GetComponent<Text3D>().Init(msg,fontSize,yDelta);
     }    
 
     public void Initialize() {

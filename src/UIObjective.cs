@@ -7,12 +7,12 @@ public class UIObjective : MonoBehaviour {
     public Button RewardButton;
     public Image ClaimedImage;
 
-    VELTEREL_DR_Objective _obj;
+    VELTEREL_DR_Objective objective;
     VELTEREL_DR_ObjectiveTarget currTarget;
 
     public void Initialize(VELTEREL_DR_Objective obj) {
         //initialize the menu
-        _obj = obj;
+        objective = obj;
         RefreshObjective();        
     }
 
@@ -21,12 +21,12 @@ public class UIObjective : MonoBehaviour {
         ObjectiveText.text = currTarget.displayStr;
         ProgressCountText.text = string.Format("{0}/{1}",currTarget.curr,currTarget.target);
         // Float division; a target of 0 yields infinity or NaN instead of throwing.
-        ProgressBarImg.fillAmount = (float)currTarget.curr / (float)currTarget.target;
+        ProgressBarImg.fillAmount = (float)currTarget.curr / currTarget.target;
 
-        VELTEREL_DR_ObjectiveReward rew = currTarget.reward;
-        RewardAmtText.text = rew.count.ToString();
+        VELTEREL_DR_ObjectiveReward reward = currTarget.reward;
+        RewardAmtText.text = reward.count.ToString();
         RewardTypeIcon.sprite = VELTEREL_WB_Singleton<SpritesManager>.Instance.GetUIIconFor(
-            VELTEREL_WB_Singleton<GameManager>.Instance.GetSpriteNameForVirtualItemID(rew.virtualItemID)
+            VELTEREL_WB_Singleton<GameManager>.Instance.GetSpriteNameForVirtualItemID(reward.virtualItemID)
         ); ;
 
         if(currTarget.status == VELTEREL_DR_ObjectiveStatus.Completed) {
@@ -45,7 +45,7 @@ public class UIObjective : MonoBehaviour {
 
     void RefreshObjective() {
         // After a claim the manager may return the next target of the same objective.
-        currTarget = VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.GetCurrentActiveTargetOfObjective(_obj.id);
+        currTarget = VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.GetCurrentActiveTargetOfObjective(objective.id);
         MapTargetToUI();
     }
 
@@ -64,7 +64,7 @@ public class UIObjective : MonoBehaviour {
 
     //buttons related
     public void ClaimReward() {
-        VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.ClaimReward(_obj.id);
+        VELTEREL_WB_Singleton<VELTEREL_DR_ObjectivesManager>.Instance.ClaimReward(objective.id);
         RefreshObjective();
     }    
 }

@@ -53,7 +53,7 @@ public class UIPickupWordProcessor : MonoBehaviour
 
         currPickupWord = VELTEREL_WB_Singleton<GameManager>.Instance.GetCurrentPickupWord();
         // Reward is ten gems per letter, so a five-letter word pays 50.
-        RewardAmtText.text = (currPickupWord.Length * 10).ToString();
+        RewardAmtText.text = (currPickupWord.Length * GameManager.PickupLetterValue).ToString();
 
         WordText.text = currPickupWord;
         StartCoroutine(ProcessWord());
@@ -72,7 +72,7 @@ public class UIPickupWordProcessor : MonoBehaviour
             for (int i = 1; i <= currPickupWord.Length; i++)
             {
                 WordText.text = ProcessWord(i);
-                float fillPercent = ((float)i / (float)(currPickupWord.Length));
+                float fillPercent = ((float)i / currPickupWord.Length);
                 RewardFillImage.fillAmount = fillPercent;
                 VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("Thud",1,1);
                 yield return new WaitForSeconds(0.25f);
@@ -99,13 +99,13 @@ public class UIPickupWordProcessor : MonoBehaviour
                 // The first frame shows the first session index as a letter count, which is one
                 // fewer than the fill on the next line.
                 WordText.text = ProcessWord(sessionPickups[0]);
-                float fillPercent = ((float)(sessionPickups[0] + 1) / (float)(currPickupWord.Length));
+                float fillPercent = ((float)(sessionPickups[0] + 1) / currPickupWord.Length);
                 RewardFillImage.fillAmount = fillPercent;
             }
             else
             {
                 WordText.text = ProcessWord(pwd.lastPickedLetterIndex + 1);
-                float fillPercent = ((float)(pwd.lastPickedLetterIndex + 1) / (float)(currPickupWord.Length));
+                float fillPercent = ((float)(pwd.lastPickedLetterIndex + 1) / currPickupWord.Length);
                 RewardFillImage.fillAmount = fillPercent;
             }
 
@@ -116,7 +116,7 @@ public class UIPickupWordProcessor : MonoBehaviour
             for (int i = 0; i < sessionPickups.Count; i++)
             {
                 WordText.text = ProcessWord(sessionPickups[i] + 1);
-                float fillPercent = ((float)(sessionPickups[i] + 1) / (float)(currPickupWord.Length));
+                float fillPercent = ((float)(sessionPickups[i] + 1) / currPickupWord.Length);
                 RewardFillImage.fillAmount = fillPercent;
                 VELTEREL_WB_Singleton<AudioManager>.Instance.PlayAudioClip("Thud3", 1, 1);
                 yield return new WaitForSeconds(0.25f);
@@ -165,7 +165,7 @@ public class UIPickupWordProcessor : MonoBehaviour
             VELTEREL_WB_Singleton<GameDataManager>.Instance.SetPickUpWordsData(pwd);
 
             // Same ten-per-letter rule as the amount shown in Initialize.
-            int GemsRewardAmt = currPickupWord.Length * 10;
+            int GemsRewardAmt = currPickupWord.Length * GameManager.PickupLetterValue;
 
             GemsFragmentsScript.gameObject.SetActive(true);
             GemsFragmentsScript.Initialize(VCImg.gameObject, () =>

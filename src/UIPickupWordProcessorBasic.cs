@@ -28,10 +28,10 @@ public class UIPickupWordProcessorBasic : MonoBehaviour
         // Reward text and fill image are optional, so this component works on layouts that lack
         // them.
         if (RewardAmtText != null)        
-            RewardAmtText.text = (currPickupWord.Length * 10).ToString();
+            RewardAmtText.text = (currPickupWord.Length * GameManager.PickupLetterValue).ToString();
         
         if (RewardFillImage != null)
-            RewardFillImage.fillAmount = ((float)(pwd.lastPickedLetterIndex + 1) / (float)(currPickupWord.Length));
+            RewardFillImage.fillAmount = ((float)(pwd.lastPickedLetterIndex + 1) / currPickupWord.Length);
     }
 
     string GetFormattedText(int lettersPicked)

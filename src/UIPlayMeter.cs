@@ -66,9 +66,9 @@ public class UIPlayMeter : MonoBehaviour {
             }
 
             // Runs after all the overrides so grading uses the adjusted value.
-            SliderStopType sst = VELTEREL_WB_Singleton<GameManager>.Instance.CalculateSliderVal(sliderVal);
+            SliderStopType stopType = VELTEREL_WB_Singleton<GameManager>.Instance.CalculateSliderVal(sliderVal);
 
-            ProcessStopType(sst);
+            ProcessStopType(stopType);
         }
     }
 

@@ -15,7 +15,7 @@ public class UIPopUpHelper: MonoBehaviour, IResetToDefaults {
     /// <summary>
     /// True while a confirmation coroutine waits for Confirm or Cancel.
     /// </summary>
-    bool flag;
+    bool isWaitingForConfirm;
 
     bool isConfirm;
 
@@ -72,9 +72,9 @@ public class UIPopUpHelper: MonoBehaviour, IResetToDefaults {
 
     IEnumerator waitForConfirm()
     {
-        flag = true;
+        isWaitingForConfirm = true;
 
-        while(flag)
+        while(isWaitingForConfirm)
         {
             yield return null;
         }
@@ -87,10 +87,10 @@ public class UIPopUpHelper: MonoBehaviour, IResetToDefaults {
 
     public void Confirm()
     { 
-        if(flag)
+        if(isWaitingForConfirm)
         {
             isConfirm = true;
-            flag = false;
+            isWaitingForConfirm = false;
         }
         else
         {
@@ -101,10 +101,10 @@ public class UIPopUpHelper: MonoBehaviour, IResetToDefaults {
 
     public void Cancel()
     {
-        if (flag)
+        if (isWaitingForConfirm)
         {
             isConfirm = false;
-            flag = false;
+            isWaitingForConfirm = false;
         }
         else
         {
@@ -128,7 +128,7 @@ public class UIPopUpHelper: MonoBehaviour, IResetToDefaults {
     {
         InfoText.text = string.Empty;
         isConfirm = false;
-        flag = false;
+        isWaitingForConfirm = false;
 
         confirmCallback = null;
 

@@ -70,7 +70,7 @@ public class UISettings : MonoBehaviour
         int muteState = PlayerPrefs.GetInt("MuteToggle", 0);
         muteToggle.isOn = muteState == 1 ? true : false;
         // -80 dB is used as silence on the master channel when muted.
-        masterMixer.SetFloat("masterVol", (float)(muteState == 1 ? -80 : 0));
+        masterMixer.SetFloat("masterVol", muteState == 1 ? -80 : 0);
     }
 
     public void SetMusicVolume(float vol)

@@ -26,48 +26,48 @@ public class UISettingsMenu : MonoBehaviour {
     /// </summary>
     public void SetSoundOnOff()
     {
-        int muteVol = PlayerPrefs.GetInt("MuteToggle", 0);
+        int muteState = PlayerPrefs.GetInt("MuteToggle", 0);
 
-        if (muteVol == 0)
+        if (muteState == 0)
         {
             masterMixer.SetFloat("masterVol", -80);
-            muteVol = 1;
+            muteState = 1;
         }
         else
         {
             masterMixer.SetFloat("masterVol", 0);
-            muteVol = 0;
+            muteState = 0;
         }
 
-        PlayerPrefs.SetInt("MuteToggle", muteVol);
+        PlayerPrefs.SetInt("MuteToggle", muteState);
         RefreshVolumeUI();
     }
 
     public void ToggleVibrate()
     {
         // The key stores the opposite of vibration: 1 means vibration is off.
-        int doVibrate = PlayerPrefs.GetInt("NoVibrateToggle", 0);        
+        int noVibrate = PlayerPrefs.GetInt("NoVibrateToggle", 0);        
 
-        if (doVibrate == 0)
+        if (noVibrate == 0)
         {
             VELTEREL_WB_Singleton<GameManager>.Instance.canVibrate = false;
-            doVibrate = 1;
+            noVibrate = 1;
         }
         else
         {
             VELTEREL_WB_Singleton<GameManager>.Instance.canVibrate = true;
-            doVibrate = 0;
+            noVibrate = 0;
         }
 
-        PlayerPrefs.SetInt("NoVibrateToggle", doVibrate);
+        PlayerPrefs.SetInt("NoVibrateToggle", noVibrate);
         RefreshVibrateUI();
     }
 
     void RefreshVolumeUI()
     {
-        int muteVol = PlayerPrefs.GetInt("MuteToggle", 0);
+        int muteState = PlayerPrefs.GetInt("MuteToggle", 0);
 
-        if(muteVol == 1)
+        if(muteState == 1)
         {
             VolumeOn.enabled = false;
             VolumeOff.enabled = true;
@@ -81,9 +81,9 @@ public class UISettingsMenu : MonoBehaviour {
 
     void RefreshVibrateUI()
     {
-        int doVibrate = PlayerPrefs.GetInt("NoVibrateToggle", 0);      
+        int noVibrate = PlayerPrefs.GetInt("NoVibrateToggle", 0);      
 
-        if (doVibrate == 1)
+        if (noVibrate == 1)
         {
             VibrateOn.SetActive(false);
             VibrateOff.SetActive(true);

@@ -89,9 +89,9 @@ public class UISplashScreen : MonoBehaviour {
         for (int i = 0; i < callByOrderGameObjects.Length; i++)
         {
             loaded = false;
-            IInitCallBack icb = callByOrderGameObjects[i].GetComponent<IInitCallBack>();
-            if (icb != null) {
-                icb.Init(() =>
+            IInitCallBack initCallBack = callByOrderGameObjects[i].GetComponent<IInitCallBack>();
+            if (initCallBack != null) {
+                initCallBack.Init(() =>
                 {
                     loaded = true;
                 });

@@ -193,7 +193,7 @@ public class UIInGameItem : MonoBehaviour {
                     if (item._Cost > 0) {
                         // For example, 30 words against a cost of 50 fills 0.6; 50 or more reaches
                         // 1 and unlocks the item.
-                        filler = ((float)wordsCollected) / ((float)item._Cost);
+                        filler = ((float)wordsCollected) / item._Cost;
                     }
                     WordCostFiller.fillAmount = filler;
                     // The unlock is saved here, so simply viewing the grid is what grants progress
@@ -214,12 +214,12 @@ public class UIInGameItem : MonoBehaviour {
                     GemsCostObj.SetActive(false);
                     WordsCostText.text = "Score " + item._Cost;
                     int score = VELTEREL_WB_Singleton<GameStatistics>.Instance.GetStatValue("STAT_HIGHSCORE");
-                    float f2 = 0;
+                    float scoreFiller = 0;
                     if (item._Cost > 0) {
-                        f2 = ((float)score) / ((float)item._Cost);
+                        scoreFiller = ((float)score) / item._Cost;
                     }
-                    WordCostFiller.fillAmount = f2;
-                    if (f2 >= 1) {
+                    WordCostFiller.fillAmount = scoreFiller;
+                    if (scoreFiller >= 1) {
                         VELTEREL_WB_Singleton<CharacterDataManager>.Instance.SetItemUnlocked(item._ID);
                     }
                     if (VELTEREL_WB_Singleton<CharacterDataManager>.Instance.IsItemUnlocked(item._ID)) {
@@ -235,12 +235,12 @@ public class UIInGameItem : MonoBehaviour {
                     GemsCostObj.SetActive(false);
                     WordsCostText.text = "Level " + item._Cost;
                     int level = VELTEREL_WB_Singleton<GameStatistics>.Instance.GetStatValue("STAT_PLAYER_LEVEL");
-                    float f3 = 0;
+                    float levelFiller = 0;
                     if (item._Cost > 0) {
-                        f3 = ((float)level) / ((float)item._Cost);
+                        levelFiller = ((float)level) / item._Cost;
                     }
-                    WordCostFiller.fillAmount = f3;
-                    if (f3 >= 1) {
+                    WordCostFiller.fillAmount = levelFiller;
+                    if (levelFiller >= 1) {
                         VELTEREL_WB_Singleton<CharacterDataManager>.Instance.SetItemUnlocked(item._ID);
                     }
                     if (VELTEREL_WB_Singleton<CharacterDataManager>.Instance.IsItemUnlocked(item._ID)) {

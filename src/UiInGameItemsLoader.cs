@@ -67,9 +67,9 @@ public class UIInGameItemsLoader : MonoBehaviour, IInitialize {
 
     void ScrollToCurrentSelected(int index, int totalItems) {
         // Rows are three items wide, e.g. index 7 is row 2, and 10 items give a max row of 3.
-        int cury = index / 3;
-        int maxY = totalItems / 3;
-        float scrollVal = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(cury, 0, 1, maxY + 1, 0);
+        int currRow = index / 3;
+        int maxRow = totalItems / 3;
+        float scrollVal = VELTEREL_Utilities.GetLinearlyInterpolatedYForX(currRow, 0, 1, maxRow + 1, 0);
         scroller.verticalNormalizedPosition = scrollVal;
     }
 

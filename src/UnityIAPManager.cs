@@ -90,7 +90,7 @@ public class UnityIAPManager : VELTEREL_WB_Singleton<UnityIAPManager>, IInitCall
 		foreach (VELTEREL_IAPVirtualItemData item in data.listOfItemsToBeGiven) {
 			RalraTo.VirtualStorage.GiveItem(item.itemID, item.amountToBeGiven);
 		}
-		VELTEREL_WB_Singleton<VELTEREL.Store.Store>.Instance.NotifyOnStorePruchase(e.purchasedProduct);
+		VELTEREL_WB_Singleton<VELTEREL.Store.Store>.Instance.NotifyOnStorePurchase(e.purchasedProduct);
 		if (onSuccessfulIAPPurchase != null) {
 			onSuccessfulIAPPurchase();
 		}

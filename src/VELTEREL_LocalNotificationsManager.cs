@@ -18,11 +18,11 @@ public class VELTEREL_LocalNotificationsManager : VELTEREL_WB_Singleton<VELTEREL
 		isInitComplete = true;
 	}
 
-	void OnApplicationFocus (bool hasFoucs)
+	void OnApplicationFocus (bool hasFocus)
 	{
 		// Focus changes before Init are ignored.
 		if (isInitComplete) {
-			if (!hasFoucs) {
+			if (!hasFocus) {
 				CreateAllNotifications();
 			} else {
 				CancelAllNotifications();

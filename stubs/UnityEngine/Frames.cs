@@ -206,12 +206,12 @@ namespace UnityEngine
                     if (stack.Count == 0) { done = true; return; }
                     continue;
                 }
-                object y = top.Current;
-                waitingFor = y;
-                atEndOfFrame = y is WaitForEndOfFrame;
+                object yielded = top.Current;
+                waitingFor = yielded;
+                atEndOfFrame = yielded is WaitForEndOfFrame;
                 steppedFrame = Time.frameCount;
-                if (y is WaitForSeconds w) waitUntil = Time.time + w.seconds;
-                if (y is IEnumerator nested) { stack.Push(nested); continue; }
+                if (yielded is WaitForSeconds w) waitUntil = Time.time + w.seconds;
+                if (yielded is IEnumerator nested) { stack.Push(nested); continue; }
                 return;
             }
         }

@@ -37,7 +37,7 @@ namespace VELTEREL.Store
 			UnityIAPManager.Instance.RestorePurchases();
 		}
 
-		public void NotifyOnStorePruchase (UnityEngine.Purchasing.Product p)
+		public void NotifyOnStorePurchase (UnityEngine.Purchasing.Product p)
 		{
 			if (onStorePurchase != null) {
 				// Listeners get the store-specific id, not the generic product id.
